@@ -1,0 +1,4 @@
+public interface DataIDInterFace
+{
+    uint GetDictionaryKey();
+}

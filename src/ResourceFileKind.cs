@@ -1,0 +1,10 @@
+public enum ResourceFileKind {
+    [EnumResourceConfig("assetbundles/ui/", ".unity3d")]
+    UI,
+    [EnumResourceConfig("xml/", ".xml")]
+    XMLData,
+    [EnumResourceConfig("json/", ".json")]
+    JSONData,
+    [EnumResourceConfig("", "")]
+    Common,
+}

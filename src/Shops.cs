@@ -1,0 +1,3 @@
+public enum Shops : byte {
+    Otter,Sify
+}

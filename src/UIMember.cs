@@ -1,0 +1,23 @@
+public enum UIMember
+{
+    None = 0,
+    UI_Login = 1,
+    UI_Main = 2,
+    UI_Stage = 3,
+    UI_Illas = 4,
+    UI_Items = 5,
+    UI_Shops = 6,
+    UI_Settings = 7,
+    UI_Status = 8,
+    UI_IAP = 9,
+    UI_Town = 10,
+    UI_Post = 11,
+    UI_TagManager = 12,
+    UI_CharacterList = 13,
+    UI_Enhance = 14,
+    UI_Events = 15,
+    UI_Help = 16,
+    UI_Album = 17,
+    UI_DayReward = 18,
+    UI_Ending=19,
+}
