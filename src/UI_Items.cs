@@ -455,7 +455,7 @@ public class UI_Items : MonoBehaviour
             if (Items[i].ID == 0)
                 continue;
 
-            Items[i].SetActive(Items[i].CheckVerticle());
+            Items[i].SetActive(Items[i].CheckVerticle(panel.transform.position.y));
         }
     }
 

@@ -222,7 +222,7 @@ public class UI_Stage : MonoBehaviour
 	{
 		MachineMain.Inst.SetActive (false);
 		MachineMain.Inst.RemoveDollAll ();
-		GameMain.Inst.StageSaves [stageLv].InitArray ();
+		GameMain.Inst.StageSaves [stageLv].InitArray (0);
 		MachineMain.Inst.NewCreateDolls (stageLv);
 
 		UI_Common.Inst.ShowCommonHint ("Stage Refresh !", MachineMain.Inst.ReActive);

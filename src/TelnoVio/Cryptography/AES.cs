@@ -125,7 +125,8 @@ namespace TelnoVio.Cryptography
                 buff = new byte[msDecrypt.Length];
                 using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                 {
-                    csDecrypt.Read(buff, 0, buff.Length);
+                    int read = 0, n;
+                    while (read < buff.Length && (n = csDecrypt.Read(buff, read, buff.Length - read)) > 0) read += n;
                 }
             }
 
