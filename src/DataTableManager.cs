@@ -1,0 +1,133 @@
+/*
+ * Holds the six data tables. FileDataLoader hands each decrypted table to LoadIntoTable, which
+ * parses the JSON with LitJson into the record class that the table's EnumClassValue names and
+ * replaces that table, keyed by GetDictionaryKey. The static getters are how the game reads them;
+ * lists come back in ascending ID order.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+using UnityEngine;
+
+public class DataTableManager
+{
+    private static DataTableManager instance;
+
+    public static DataTableManager Instance
+    {
+        get
+        {
+            if (instance == null) instance = new DataTableManager();
+            return instance;
+        }
+    }
+
+    /// <summary>任務類型：教學任務</summary>
+    private const byte TeachMissionKind = 1;
+
+    private Dictionary<EnumDataTables, SortedDictionary<uint, DataIDInterFace>> tables = new Dictionary<EnumDataTables, SortedDictionary<uint, DataIDInterFace>>();
+
+    /// <summary>
+    /// The decrypted text ends in NUL padding, which is trimmed before parsing. EnumDataTables.None
+    /// (an unknown file name) is ignored.
+    /// </summary>
+    public void LoadIntoTable(EnumDataTables table, string text)
+    {
+        if (table == EnumDataTables.None)
+            return;
+
+        Type rowType = EnumClassValue.GetClassType(table);
+        Array rows = (Array)JsonMapper.ToObject(text.TrimEnd('\0'), rowType.MakeArrayType());
+        SortedDictionary<uint, DataIDInterFace> dict = new SortedDictionary<uint, DataIDInterFace>();
+        foreach (DataIDInterFace row in rows)
+            dict[row.GetDictionaryKey()] = row;
+        tables[table] = dict;
+    }
+
+    private static IEnumerable<T> Rows<T>(EnumDataTables table)
+    {
+        SortedDictionary<uint, DataIDInterFace> dict;
+        if (!Instance.tables.TryGetValue(table, out dict))
+            return Enumerable.Empty<T>();
+        return dict.Values.Cast<T>();
+    }
+
+    private static T Row<T>(EnumDataTables table, uint id) where T : class
+    {
+        SortedDictionary<uint, DataIDInterFace> dict;
+        DataIDInterFace row = null;
+        if (Instance.tables.TryGetValue(table, out dict))
+            dict.TryGetValue(id, out row);
+        return row as T;
+    }
+
+    public static string GetTableString(uint id)
+    {
+        StringTableData s = Row<StringTableData>(EnumDataTables.StringData, id);
+        if (s == null)
+        {
+            Debug.LogWarning("String not found: " + id);
+            return "#" + id;
+        }
+        return s.Content[GameMain.saveData.LanguageSet];
+    }
+
+    public static ItemData GetItemData(uint id)
+    {
+        return Row<ItemData>(EnumDataTables.ItemData, id);
+    }
+
+    public static EffectData GetEffDataData(uint id)
+    {
+        return Row<EffectData>(EnumDataTables.EffectData, id);
+    }
+
+    public static MissionData GetMissionData(ushort id)
+    {
+        return Row<MissionData>(EnumDataTables.MissionData, id);
+    }
+
+    public static List<EffectData> GetEffectGroup(byte kind)
+    {
+        return Rows<EffectData>(EnumDataTables.EffectData).Where(e => e.Kind == kind).ToList();
+    }
+
+    public static List<DialogueData> GetDialogueGroup(ushort group)
+    {
+        return Rows<DialogueData>(EnumDataTables.DialogueData).Where(d => d.Group == group).ToList();
+    }
+
+    public static List<StageDataGroup> ParseStageDataGorup()
+    {
+        return GetAllStageData().GroupBy(s => s.Lv).OrderBy(g => g.Key)
+            .Select(g => new StageDataGroup() { list = g.ToList() }).ToList();
+    }
+
+    public static List<StageData> GetStageGroup(ushort lv)
+    {
+        return GetAllStageData().Where(s => s.Lv == lv).ToList();
+    }
+
+    public static List<StageData> GetAllStageData()
+    {
+        return Rows<StageData>(EnumDataTables.StageData).ToList();
+    }
+
+    /// <summary>圖鑑道具</summary>
+    public static List<ItemData> GetIllasItem()
+    {
+        return Rows<ItemData>(EnumDataTables.ItemData).Where(i => i.UseByIllustration).ToList();
+    }
+
+    /// <summary>裝備：種類 1~4</summary>
+    public static List<ItemData> GetEquipsItem()
+    {
+        return Rows<ItemData>(EnumDataTables.ItemData).Where(i => i.Kind >= 1 && i.Kind <= 4).ToList();
+    }
+
+    public static List<MissionData> GetMissionTeachGroup()
+    {
+        return Rows<MissionData>(EnumDataTables.MissionData).Where(m => m.Kind == TeachMissionKind).ToList();
+    }
+}
