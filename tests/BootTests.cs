@@ -1,0 +1,16 @@
+using UnityEngine;
+using Xunit;
+
+public class BootTests
+{
+    [Fact]
+    public void FreshSaveReachesCreateUserScreenWithTableText()
+    {
+        TestGame.Boot();
+
+        Assert.True(TestGame.Active("UI Root/UI_Login/CreateUser"));
+        Assert.Equal(DataTableManager.GetTableString(2013), TestGame.Label("UI Root/UI_Login/CreateUser/Input/Label"));
+        Assert.Equal("English", TestGame.Label("UI Root/UI_Login/CreateUser/Lan/2/Label"));
+        Assert.Equal(2, GameMain.saveData.LanguageSet);
+    }
+}
