@@ -8,9 +8,9 @@ public class BootTests
     {
         TestGame.Boot();
 
-        Assert.True(TestGame.Active("UI Root/UI_Login/CreateUser"));
-        Assert.Equal(DataTableManager.GetTableString(2013), TestGame.Label("UI Root/UI_Login/CreateUser/Input/Label"));
-        Assert.Equal("English", TestGame.Label("UI Root/UI_Login/CreateUser/Lan/2/Label"));
+        Assert.True(TestGame.Active(TestGame.Login + "/CreateUser"));
+        Assert.Equal(DataTableManager.GetTableString(2013), TestGame.Label(TestGame.Login + "/CreateUser/Input/Label"));
+        Assert.Equal("English", TestGame.Label(TestGame.Login + "/CreateUser/Lan/2/Label"));
         Assert.Equal(2, GameMain.saveData.LanguageSet);
     }
 }
