@@ -80,7 +80,7 @@ public class UI_Status : MonoBehaviour
 	{
 		GameMain.Inst.ShowUISingle (UIMember.UI_Items, false);
 		byte eType = (byte)(byte.Parse (bt.name) + 1);
-		UI_Items.Inst.Enter ();
+		UI_Items.Inst.ShowItemWithKind (eType);
 		UI_Items.Inst.onItemClose = CloseItem;
 		gameObject.SetActive (false);
 	}
