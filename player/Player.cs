@@ -16,9 +16,12 @@ using UnityEngine;
 public class Player
 {
     const string GameScene =
-        "GameMain\n" +
+        "GameMain/SoundManager: SoundManager\n" +
+        "GameMain.GameMain.soundManager = GameMain/SoundManager\n" +
+        "GameMain.GameMain._UIRoot = UI Root\n" +
         "ParticleManager: ParticleManager\n" +
         "UI Root/UI_Common: UI_Common\n" +
+        "-UI Root/UI_Common/Dialog\n" +
         "UI Root/UI_Common.UI_Common.GlobalTweenScale = UI Root/UI_Common/GlobalTweenscale\n" +
         "UI Root/UI_Login: UI_Login, FileDataLoader\n" +
         "UI Root/UI_Login.UI_Login._common = UI Root/UI_Common\n" +
