@@ -1,8 +1,8 @@
 /*
  * Holds the six data tables. FileDataLoader hands each decrypted table to LoadIntoTable, which
- * parses the JSON with LitJson into the record class that the table's EnumClassValue names and
- * replaces that table, keyed by GetDictionaryKey. The static getters are how the game reads them;
- * lists come back in ascending ID order.
+ * parses the JSON with LitJson, fills one record of the class that the table's EnumClassValue names
+ * per entry with Util.toObject, and replaces that table, keyed by GetDictionaryKey. The static
+ * getters are how the game reads them; lists come back in ascending ID order.
  */
 using System;
 using System.Collections.Generic;
@@ -38,11 +38,25 @@ public class DataTableManager
             return;
 
         Type rowType = EnumClassValue.GetClassType(table);
-        Array rows = (Array)JsonMapper.ToObject(text.TrimEnd('\0'), rowType.MakeArrayType());
         SortedDictionary<uint, DataIDInterFace> dict = new SortedDictionary<uint, DataIDInterFace>();
-        foreach (DataIDInterFace row in rows)
+        foreach (object entry in (List<object>)Plain(JsonMapper.ToObject(text.TrimEnd('\0'))))
+        {
+            DataIDInterFace row = (DataIDInterFace)Util.toObject(Activator.CreateInstance(rowType), (Dictionary<string, object>)entry);
             dict[row.GetDictionaryKey()] = row;
+        }
         tables[table] = dict;
+    }
+
+    /// <summary>JSON as the plain lists, dictionaries and values that Util.toObject reads.</summary>
+    private static object Plain(JsonData d)
+    {
+        if (d == null) return null;
+        if (d.IsArray) return d.Cast<JsonData>().Select(Plain).ToList();
+        if (d.IsObject) return d.Keys.ToDictionary(k => k, k => Plain(d[k]));
+        if (d.IsString) return (string)d;
+        if (d.IsBoolean) return (bool)d;
+        if (d.IsDouble) return (double)d;
+        return (long)d;
     }
 
     private static IEnumerable<T> Rows<T>(EnumDataTables table)
