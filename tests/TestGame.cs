@@ -42,11 +42,12 @@ public static class TestGame
         return p;
     }
 
-    /// <summary>A player past the tutorial missions 1-5, booted again into the town.</summary>
+    /// <summary>A player past the tutorial missions 1-5, booted again into the town (made offline, so no
+    /// request of the first game is still on its way when the second boots).</summary>
     public static Player Town(string server = null, string dataDir = null)
     {
         dataDir = dataDir ?? NewDataDir();
-        NewPlayer("Tester", server, dataDir);
+        NewPlayer("Tester", null, dataDir);
         for (ushort m = 1; m <= 5; m++) GameMain.Inst.GetMissionSaveData(m).SetState(1);
         GameMain.Inst.Save();
         return Boot(server, dataDir);
