@@ -38,25 +38,8 @@ public class UIGrid : MonoBehaviour
 }
 
 /// <summary>
-/// Stacks the active children downward, 100 apart.
+/// Stacks the active children downward, 100 apart: a grid of one column with UIGrid's defaults.
 /// </summary>
-public class UITable : MonoBehaviour
+public class UITable : UIGrid
 {
-	void Start()
-	{
-		Reposition();
-	}
-
-	public void Reposition()
-	{
-		int n = 0;
-		for (int i = 0; i < transform.childCount; i++)
-		{
-			Transform child = transform.GetChild(i);
-			if (!child.gameObject.activeSelf)
-				continue;
-			child.localPosition = new Vector3(0f, -100f * n, child.localPosition.z);
-			n++;
-		}
-	}
 }
