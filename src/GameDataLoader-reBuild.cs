@@ -159,8 +159,8 @@ public class FileDataLoader : MonoBehaviour
         }
         GameMain.Inst.Save();
         UI_Common.Inst.ShowLoadingFlower(false, false);
-        // Runs only when more than one file was downloaded.
-        if (DataList.Count > 1) UI_Login.Inst.OnIntroFirstFinished2();
+        // The intro waits for this when a download outlasts its fade-in (UI_Login.OnIntroFirstFinished).
+        if (DataList.Count > 0) UI_Login.Inst.OnIntroFirstFinished2();
         LoadCompelete();
         TransformUtil.SetActive(_Download, false);
     }
