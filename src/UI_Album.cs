@@ -27,6 +27,7 @@ public class UI_Album : MonoBehaviour {
 		TransformUtil.SetNGUILabel (transform.Find ("Panel/Title/Text"), 2167);
 
 		int unlock = 0;
+		CacheIsEnd = true;
 
 		for (int i = 0; i < cha_def.Length; i++) {
 			Transform pic = _grid.GetChild (i);
