@@ -1,11 +1,11 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class AccountTests
 {
     const string Panel = TestGame.Login + "/InheritPanel";
-    const string Hint = TestGame.Common + "/CommonHint/Sprite/Label";
 
     static Player BootToInheritPanel(string url, string dir)
     {
@@ -31,8 +31,8 @@ public class AccountTests
                 p.Do("type \"" + Panel + "/InputUID\" " + c[0]);
                 p.Do("type \"" + Panel + "/InputPwd\" " + c[1]);
                 p.Do("click \"" + TestGame.Login + "\" GoInherit");
-                string hint = DataTableManager.GetTableString(uint.Parse(c[2])).Replace("%v", "Tester");
-                SocialTests.Until(p, () => TestGame.Label(Hint) == hint);
+                string hint = S(uint.Parse(c[2])).Replace("%v", "Tester");
+                SocialTests.Until(p, () => Hint() == hint);
             }
             p.Do("click \"" + TestGame.Common + "\" ClosCommonHint");
             Assert.True(GameMain.Inst.UIInst["UI_Main"].activeSelf);
@@ -51,7 +51,7 @@ public class AccountTests
             LoginTests.Updated(new Player(url, dir));
             File.WriteAllText(cached, "broken");
             Player p = BootToInheritPanel(url, dir);
-            Assert.Equal(DataTableManager.GetTableString(2078), TestGame.Label(Panel + "/Title"));
+            Assert.Equal(S(2078), TestGame.Label(Panel + "/Title"));
             Assert.NotEqual("#2078", TestGame.Label(Panel + "/Title"));
             p.Do("click \"" + TestGame.Login + "\" DataRepair");
             LoginTests.Updated(p);

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class AlbumTests
 {
@@ -10,16 +11,8 @@ public class AlbumTests
 
     static Transform Row(string view, string grid, int i) { return GameObject.Find(view + "/" + grid).transform.GetChild(i); }
 
-    static string Float() { return TestGame.Label(TestGame.Common + "/FloatHint/Sprite/Label"); }
-
     // Taps the character list on row i.
-    static void TapRow(Player p, int i)
-    {
-        Vector3 at = Row(List, "_Grid", i).position;
-        p.Do("press " + at.x + " " + at.y);
-        p.Do("click \"" + List + "\" OnPanelClick");
-        p.Do("release");
-    }
+    static void TapRow(Player p, int i) { TapAt(p, Row(List, "_Grid", i).position, List); }
 
     [Fact]
     public void SeenEventCgShowsInTheNeighborListAndAlbum()
@@ -33,11 +26,11 @@ public class AlbumTests
         Assert.False(TestGame.Active(ev));
         Assert.True(NpcTests.Open("UI_Events"));
         Assert.Same(Resources.Load("Texture/cg_205"), GameObject.Find(Events + "/Panel/Out/Texture").GetComponent<UITexture>().mainTexture);
-        Assert.Equal(NpcTests.S(19205), TestGame.Label(Events + "/Panel/Label"));
+        Assert.Equal(S(19205), TestGame.Label(Events + "/Panel/Label"));
         Assert.Equal(2, GameMain.Inst.GetNpcLv(205).v2);
         p.Do("click \"" + Events + "\" Close");
         p.Do("click \"" + TestGame.Main + "\" ClickNpc");
-        Assert.Equal(NpcTests.S(19522), Row(List, "_Grid", 3).Find("Content").GetComponent<UILabel>().text);
+        Assert.Equal(S(19522), Row(List, "_Grid", 3).Find("Content").GetComponent<UILabel>().text);
         Assert.False(Row(List, "_Grid", 3).Find("Lock").gameObject.activeSelf);
         Assert.True(Row(List, "_Grid", 2).Find("Lock").gameObject.activeSelf);
         p.Do("click \"" + List + "\" Close");
@@ -66,10 +59,10 @@ public class AlbumTests
         Assert.False(Row(List, "_Grid", 6).Find("Lock").gameObject.activeSelf);
         TapRow(p, 0);
         Assert.False(NpcTests.Open("UI_Events"));
-        Assert.Equal(NpcTests.S(2161), Float());
+        Assert.Equal(S(2161), FloatHint());
         TapRow(p, 6);
         Assert.True(NpcTests.Open("UI_Events"));
-        Assert.Equal(NpcTests.S(19208), TestGame.Label(Events + "/Panel/Label"));
+        Assert.Equal(S(19208), TestGame.Label(Events + "/Panel/Label"));
     }
 
     [Fact]
@@ -81,7 +74,7 @@ public class AlbumTests
         GameMain.Inst.GetNpcLv(211).v2 = 1;
         p.Do("click \"" + TestGame.Main + "\" CkickAlbum");
         p.Do("click \"" + Album + "\" ClickEnding");
-        Assert.Equal(NpcTests.S(2191), Float());
+        Assert.Equal(S(2191), FloatHint());
         Assert.False(GameMain.Inst.UIInst.ContainsKey("UI_Ending"));
         GameMain.Inst.GetNpcLv(211).v2 = 2;
         p.Do("click \"" + TestGame.Main + "\" CkickAlbum");
@@ -89,7 +82,7 @@ public class AlbumTests
         Assert.Equal(Today(), GameMain.Inst.GetNpcLv(202).v4);
         p.Do("click \"" + Album + "\" ClickEnding");
         Assert.True(TestGame.Active(Ending + "/Op"));
-        Assert.Equal(NpcTests.S(2190), TestGame.Label(Ending + "/Op/Scroll View/Staring"));
+        Assert.Equal(S(2190), TestGame.Label(Ending + "/Op/Scroll View/Staring"));
         Assert.Equal("e_011_body", GameObject.Find(Ending + "/moveplayer/playerInst/Root/Body").GetComponent<UISprite>().spriteName);
         p.Do("click \"" + Ending + "\" ChangeToEd");
         Assert.False(TestGame.Active(Ending + "/Op"));

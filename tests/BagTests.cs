@@ -1,12 +1,11 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class BagTests
 {
-    const string Items = "UI Root/UI_Items", Hint = Items + "/Hint", Confirm = TestGame.Common + "/ConfirmWindow/Label";
-    const string CommonHint = TestGame.Common + "/CommonHint/Sprite/Label", FloatHint = TestGame.Common + "/FloatHint/Sprite/Label";
+    const string Items = "UI Root/UI_Items", Hint = Items + "/Hint";
 
     static Player Town(params ushort[] ids)
     {
@@ -17,24 +16,10 @@ public class BagTests
 
     public static int Uid(ushort id) { return GameMain.Inst.ItemPack.Values.First(i => i.Id == id).Uid; }
 
-    public static void Menu(Player p, string n) { p.Do("click \"" + TestGame.Common + "\" ClickMenus \"" + TestGame.Common + "/Menus/Grid/" + n + "\""); }
-
-    static void OpenBag(Player p) { Menu(p, "1"); }
-
-    public static void PressOn(Player p, Vector3 at)
-    {
-        p.Do("press " + at.x.ToString(CultureInfo.InvariantCulture) + " " + at.y.ToString(CultureInfo.InvariantCulture));
-    }
+    static void OpenBag(Player p) { Menu(p, 1); }
 
     /// <summary>Taps the bag slot holding item id: the pointer on the slot, then the panel's tap handler.</summary>
-    public static void Tap(Player p, ushort id)
-    {
-        PressOn(p, UI_Items.Inst.Items.First(s => s.IsActive && s.iUnit.Id == id).trans.position);
-        p.Do("click \"" + Items + "\" ClickItemPanel");
-        p.Do("release");
-    }
-
-    static string S(uint id) { return DataTableManager.GetTableString(id); }
+    public static void Tap(Player p, ushort id) { TapAt(p, UI_Items.Inst.Items.First(s => s.IsActive && s.iUnit.Id == id).trans.position, Items, "ClickItemPanel"); }
 
     [Fact]
     public void TappingASlotShowsTheItemAndSellingItPaysItsPrice()
@@ -48,8 +33,8 @@ public class BagTests
         Assert.False(TestGame.Active(Hint + "/Equip"));
         int money = GameMain.saveData.Money;
         p.Do("click \"" + Items + "\" SellItem");
-        Assert.Equal(S(2025) + "\n[FFFF00]40 z[-]", TestGame.Label(Confirm));
-        p.Do("click \"" + TestGame.Common + "\" OnConfirmWindowYes");
+        Assert.Equal(S(2025) + "\n[FFFF00]40 z[-]", Confirm());
+        Yes(p);
         Assert.Equal(money + 40, GameMain.saveData.Money);
         Assert.False(ItemManager.CheckHasItem(1003));
         Assert.False(TestGame.Active(Hint));
@@ -67,7 +52,7 @@ public class BagTests
             Assert.EndsWith(S(2116) + " " + S(kindStr[part]), TestGame.Label(Hint + "/Item/Status"));
             p.Do("click \"" + Items + "\" ClickEquip");
             Assert.Equal(Uid(ids[part]), GameMain.Inst.GetEquipID(part));
-            Assert.Equal(S(2044).Replace("%v", S(DataTableManager.GetItemData(ids[part]).NameID)), TestGame.Label(FloatHint));
+            Assert.Equal(S(2044).Replace("%v", S(DataTableManager.GetItemData(ids[part]).NameID)), FloatHint());
             Assert.False(TestGame.Active(Items));
             OpenBag(p);
             Assert.True(UI_Items.Inst.Items.First(s => s.ID == Uid(ids[part]))._equiped.gameObject.activeSelf);
@@ -89,18 +74,18 @@ public class BagTests
         Tap(p, 1005);
         p.Do("click \"" + Items + "\" SetLocked");
         Assert.Equal("icon_lock", GameObject.Find(Hint + "/Lock").GetComponent<UISprite>().spriteName);
-        Assert.Equal(S(2056), TestGame.Label(FloatHint));
+        Assert.Equal(S(2056), FloatHint());
         int money = GameMain.saveData.Money;
         foreach (ushort id in new ushort[] { 1005, 3101, 3001 })
         {
             Tap(p, id);
             p.Do("click \"" + Items + "\" SellItem");
-            Assert.Equal(S(id == 3001 ? 2034u : 2046u), TestGame.Label(CommonHint));
+            Assert.Equal(S(id == 3001 ? 2034u : 2046u), TestGame.Hint());
             Assert.Null(UI_Common.Inst.onConfirmYes);
         }
         p.Do("click \"" + Items + "\" SellAllDoll");
-        Assert.Equal(S(2055) + "\n[FFFF00]50 z", TestGame.Label(Confirm));
-        p.Do("click \"" + TestGame.Common + "\" OnConfirmWindowYes");
+        Assert.Equal(S(2055) + "\n[FFFF00]50 z", Confirm());
+        Yes(p);
         Assert.Equal(money + 50, GameMain.saveData.Money);
         Assert.Equal(new ushort[] { 1005, 2501, 3001, 3101 }, GameMain.Inst.ItemPack.Values.Select(i => i.Id).OrderBy(i => i));
         Assert.True(UI_Items.Inst.Items.First(s => s.ID == Uid(1005))._lock.activeSelf);
@@ -108,6 +93,6 @@ public class BagTests
         p.Do("click \"" + Items + "\" SetLocked");
         Assert.Equal("icon_unlock", GameObject.Find(Hint + "/Lock").GetComponent<UISprite>().spriteName);
         p.Do("click \"" + Items + "\" SellItem");
-        Assert.Equal(S(2025) + "\n[FFFF00]160 z[-]", TestGame.Label(Confirm));
+        Assert.Equal(S(2025) + "\n[FFFF00]160 z[-]", Confirm());
     }
 }

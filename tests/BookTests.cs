@@ -1,26 +1,19 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // The dialogue box (DialogueProcess) and the collection book (UI_Illas, Illas_items), as the player drives them.
 public class BookTests
 {
     const string Common = TestGame.Common, Dialog = TestGame.Common + "/Dialog", SP = TestGame.Main + "/StagePanel", Book = "UI Root/UI_Illas";
 
-    static string S(uint id) { return DataTableManager.GetTableString(id); }
-
     static string Text() { return TestGame.Label(Dialog + "/_TextContent"); }
 
     static void Tap(Player p) { p.Do("click \"" + Dialog + "\" OnBackClicked"); }
 
     // A cell is tapped by pressing on it, the book's panel click, then the release.
-    static void Tap(Player p, Illas_items cell)
-    {
-        p.Do(FormattableString.Invariant($"press {cell.transform.position.x} {cell.transform.position.y}"));
-        p.Do("click \"" + Book + "\" OnPanelClick");
-        p.Do("release");
-    }
+    static void Tap(Player p, Illas_items cell) { TapAt(p, cell.transform.position, Book); }
 
     [Fact]
     public void DialogueTypesTheLineATapShowsItAllTheNextGoesOnAndTheEndFinishes()
@@ -28,7 +21,7 @@ public class BookTests
         Player p = TestGame.Boot();
         p.Do("type \"" + TestGame.Login + "/CreateUser/Input\" Alice");
         p.Do("click \"" + TestGame.Login + "\" ClickConfirmName");
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
+        Yes(p);
         p.Step(0.2f);
         string line = S(40041);
         Assert.Equal(S(19532), TestGame.Label(Dialog + "/_Name"));
@@ -68,9 +61,7 @@ public class BookTests
     {
         Player p = TestGame.Town();
         p.Do("click \"" + TestGame.Main + "\" ClickGo");
-        p.Do("press \"" + SP + "/_Grid/Stage\"");
-        p.Do("click \"" + SP + "\" OnPanelClick");
-        p.Do("release");
+        TapAt(p, SP + "/_Grid/Stage", SP);
         p.Do("click \"" + SP + "\" EnterStageInfo");
         Transform doll = MachineMain.Inst._DollsPool.GetChild(0);
         ushort id = doll.GetComponent<DollInst>().ID;
@@ -89,9 +80,9 @@ public class BookTests
         Tap(p, got);
         Tap(p, got);
         Assert.Equal(money + 10, GameMain.saveData.Money);
-        Assert.Equal("[FFFF00]" + S(2019) + " 10", TestGame.Label(Common + "/FloatHint/Sprite/Label"));
+        Assert.Equal("[FFFF00]" + S(2019) + " 10", FloatHint());
         Tap(p, other);
-        Assert.Equal(S(2092), TestGame.Label(Common + "/CommonHint/Sprite/Label"));
+        Assert.Equal(S(2092), Hint());
         p.Do("click \"" + Book + "\" Close");
         Assert.False(TestGame.Active(Book));
         Assert.True(MachineMain.Inst.gameObject.activeSelf);

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class ComponentTests
 {
@@ -13,7 +14,7 @@ public class ComponentTests
     {
         p.Do("click \"" + M + "\" ClickAdd \"" + M + "/Scroll View/Grid/" + scene + "\"");
         TestGame.ReadDialogue(p);
-        p.Do("click \"" + C + "\" OnConfirmWindowYes");
+        Yes(p);
     }
 
     [Fact]
@@ -45,14 +46,14 @@ public class ComponentTests
             Assert.Null(ParticleManager.Inst.LoadParticle(0));
             Assert.Null(ParticleManager.Inst.LoadParticle(9999));
 
-            p.Do("click \"" + C + "\" ClickMenus \"" + C + "/Menus/Grid/4\"");
+            Menu(p, 4);
             Assert.Equal("s_101@0.5", heard.Last());
             GameObject.Find("UI Root/UI_Settings/Panel/Sound/Sound").GetComponent<UISlider>().value = 0.25f;
             p.Do("click \"UI Root/UI_Settings\" OnSoundChange \"UI Root/UI_Settings/Panel/Sound/Sound\"");
             GameObject.Find("UI Root/UI_Settings/Panel/Sound/Bgm").GetComponent<UISlider>().value = 0.75f;
             p.Do("click \"UI Root/UI_Settings\" OnBgmChange \"UI Root/UI_Settings/Panel/Sound/Bgm\"");
             p.Do("click \"UI Root/UI_Settings\" Close");
-            p.Do("click \"" + C + "\" ClickMenus \"" + C + "/Menus/Grid/2\"");
+            Menu(p, 2);
             Assert.Equal("s_101@0.25", heard.Last());
             Assert.Equal(0.75f, SoundManager.Inst.transform.Find("MainBGM").GetComponent<AudioSource>().volume);
         }
@@ -147,16 +148,14 @@ public class ComponentTests
     public void TitleFadesAndANoticeIconShowsItsDialogueAndMayGiveItsItem()
     {
         Player p = TestGame.Town();
-        p.Do("click \"" + C + "\" ClickMenus \"" + C + "/Menus/Grid/2\"");
+        Menu(p, 2);
         p.Step(3f);
         Assert.True(TestGame.Active(M + "/Title"));
         p.Step(4f);
         Assert.False(TestGame.Active(M + "/Title"));
 
         p.Do("click \"" + M + "\" ClickGo \"" + M + "/Status/Go\"");
-        p.Do("press \"" + M + "/StagePanel/_Grid/Stage\"");
-        p.Do("click \"" + M + "/StagePanel\" OnPanelClick");
-        p.Do("release");
+        TapAt(p, M + "/StagePanel/_Grid/Stage", M + "/StagePanel");
         p.Do("click \"" + M + "/StagePanel\" EnterStageInfo");
         EngineHost.LoadScene("UI Root/UI_Stage/News: UISprite, PostEvents\nUI Root/UI_Stage/News.PostEvents.ID = 7002\nUI Root/UI_Stage/Gift: UISprite, PostEvents\nUI Root/UI_Stage/Gift.PostEvents.ID = 7001\n");
         p.Step(0.1f);
@@ -164,11 +163,11 @@ public class ComponentTests
         Assert.False(MachineMain.Inst.gameObject.activeSelf);
         p.Step(3f);
         ushort dialogue = (ushort)DataTableManager.GetEffDataData(7002).ParmA;
-        Assert.StartsWith(DataTableManager.GetTableString(DataTableManager.GetDialogueGroup(dialogue)[0].ContentID), TestGame.Label(C + "/Dialog/_TextContent"));
+        Assert.StartsWith(S(DataTableManager.GetDialogueGroup(dialogue)[0].ContentID), TestGame.Label(C + "/Dialog/_TextContent"));
         TestGame.ReadDialogue(p);
         Assert.True(MachineMain.Inst.gameObject.activeSelf);
-        string ask = DataTableManager.GetTableString(2136);
-        Assert.DoesNotContain(ask, TestGame.Label(C + "/ConfirmWindow/Label"));
+        string ask = S(2136);
+        Assert.DoesNotContain(ask, Confirm());
 
         List<string> opened = new List<string>();
         Action<string> open = opened.Add;
@@ -176,14 +175,14 @@ public class ComponentTests
         try
         {
             int money = GameMain.saveData.Money;
-            for (int i = 0; i < 30 && !TestGame.Label(C + "/ConfirmWindow/Label").Contains(ask); i++)
+            for (int i = 0; i < 30 && !Confirm().Contains(ask); i++)
             {
                 p.Do("click \"UI Root/UI_Stage/Gift\"");
                 TestGame.ReadDialogue(p);
             }
             Assert.True(TestGame.Active(C + "/ConfirmWindow"));
-            p.Do("click \"" + C + "\" OnConfirmWindowYes");
-            Assert.Equal(new[] { DataTableManager.GetTableString(60601) }, opened);
+            Yes(p);
+            Assert.Equal(new[] { S(60601) }, opened);
             Assert.Equal(money + 50, GameMain.saveData.Money);
             Assert.False(MachineMain.Inst.gameObject.activeSelf);
             p.Do("click \"" + C + "\" CloseItemHint \"" + C + "/GetItemHint\"");

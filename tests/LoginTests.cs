@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class LoginTests
 {
@@ -38,7 +39,7 @@ public class LoginTests
             Assert.Equal(written, Tables.Select(t => File.GetLastWriteTimeUtc(Path.Combine(dir, t + ".bytes"))));
             p.Step(8);
             Assert.True(TestGame.Active(TestGame.Login + "/CreateUser"));
-            Assert.Equal(DataTableManager.GetTableString(2013), TestGame.Label(Input + "/Label"));
+            Assert.Equal(S(2013), TestGame.Label(Input + "/Label"));
         }
     }
 
@@ -75,12 +76,12 @@ public class LoginTests
         string english = TestGame.Label(Input + "/Label");
         p.Do("click \"" + TestGame.Login + "\" ClickLanBt \"" + TestGame.Login + "/CreateUser/Lan/1\"");
         Assert.Equal(1, GameMain.saveData.LanguageSet);
-        Assert.Equal(DataTableManager.GetTableString(2013), TestGame.Label(Input + "/Label"));
+        Assert.Equal(S(2013), TestGame.Label(Input + "/Label"));
         Assert.NotEqual(english, TestGame.Label(Input + "/Label"));
         p.Do("type \"" + Input + "\" Alice");
         p.Do("click \"" + TestGame.Login + "\" ClickConfirmName");
-        Assert.StartsWith("[FFFF00]Alice[-]", TestGame.Label(TestGame.Common + "/ConfirmWindow/Label"));
-        p.Do("click \"" + TestGame.Common + "\" OnConfirmWindowYes");
+        Assert.StartsWith("[FFFF00]Alice[-]", Confirm());
+        Yes(p);
         PlayerSaveData saved = SaveLoadData.LoadDataJ();
         Assert.Equal("Alice", saved.PlayerName);
         Assert.Equal(10, saved.Money);
@@ -95,9 +96,9 @@ public class LoginTests
         {
             p.Do("type \"" + Input + "\" " + name);
             p.Do("click \"" + TestGame.Login + "\" ClickConfirmName");
-            Assert.Equal(DataTableManager.GetTableString(name == "" ? 2013u : 2015u), TestGame.Label(TestGame.Common + "/CommonHint/Sprite/Label"));
+            Assert.Equal(S(name == "" ? 2013u : 2015u), Hint());
         }
-        Assert.Equal("", TestGame.Label(TestGame.Common + "/ConfirmWindow/Label"));
+        Assert.Equal("", Confirm());
         Assert.Equal("", GameMain.saveData.PlayerName);
     }
 }

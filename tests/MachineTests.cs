@@ -1,26 +1,17 @@
-using System;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // Stage select (UI_Main's stage panel) and the claw machine (UI_Stage, MachineMain, HoleTrigger), as the player drives them.
 public class MachineTests
 {
     const string Common = TestGame.Common, SP = TestGame.Main + "/StagePanel", Info = TestGame.Main + "/StageInfo", ST = "UI Root/UI_Stage";
 
-    static string S(uint id) { return DataTableManager.GetTableString(id); }
-
-    static string At(float x, float y) { return FormattableString.Invariant($"{x} {y}"); }
-
     static int Money { get { return GameMain.saveData.Money; } set { GameMain.saveData.Money = value; } }
 
-    static void OpenInfo(Player p)
-    {
-        p.Do("press \"" + SP + "/_Grid/Stage\"");
-        p.Do("click \"" + SP + "\" OnPanelClick");
-        p.Do("release");
-    }
+    static void OpenInfo(Player p) { TapAt(p, SP + "/_Grid/Stage", SP); }
 
     // A town player opens stage 1 from the stage panel; given dolls are put in its save first.
     static Player Enter(Player p = null, params ushort[] dolls)
@@ -75,7 +66,7 @@ public class MachineTests
         Assert.Equal(Color.black, GameObject.Find(Info + "/Grid/Doll/Pic").GetComponent<UISprite>().color);
         Assert.Equal(S(2018), TestGame.Label(Info + "/ClearItem/Get/Label"));
         p.Do("click \"" + SP + "\" ClickClearItem");
-        Assert.Equal(S(2064), TestGame.Label(Common + "/FloatHint/Sprite/Label"));
+        Assert.Equal(S(2064), FloatHint());
         Assert.Equal(10, Money);
         p.Do("click \"" + SP + "\" BackStageInfo");
         Assert.False(TestGame.Active(Info));
@@ -89,21 +80,21 @@ public class MachineTests
         p.Do("click \"" + TestGame.Main + "\" ClickGo");
         StageSave save = GameMain.Inst.GetStageSaveData(1);
         p.Do("click \"" + SP + "\" RefreshAllStagesByCoin");
-        Assert.Equal(S(2009).Replace("%v", "500"), TestGame.Label(Common + "/ConfirmWindow/Label"));
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
-        Assert.Equal(S(2003), TestGame.Label(Common + "/CommonHint/Sprite/Label"));
+        Assert.Equal(S(2009).Replace("%v", "500"), Confirm());
+        Yes(p);
+        Assert.Equal(S(2003), Hint());
         Assert.Equal(10, Money);
         save.InitArray(0);
         Money = 600;
         p.Do("click \"" + SP + "\" RefreshAllStagesByCoin");
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
+        Yes(p);
         Assert.Equal(100, Money);
         Assert.Equal(6, save.dolls.Length);
-        Assert.Equal(S(2110), TestGame.Label(Common + "/FloatHint/Sprite/Label"));
+        Assert.Equal(S(2110), FloatHint());
         save.InitArray(0);
         p.Do("click \"" + SP + "\" RefreshAllStages");
-        Assert.Equal(S(2109), TestGame.Label(Common + "/ConfirmWindow/Label"));
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
+        Assert.Equal(S(2109), Confirm());
+        Yes(p);
         Assert.Empty(save.dolls); // the ad plays first
         p.Step(2);
         Assert.Equal(6, save.dolls.Length);
@@ -149,7 +140,7 @@ public class MachineTests
         Player p = Enter();
         Money = 4;
         Coin(p);
-        Assert.Equal(S(2003), TestGame.Label(Common + "/CommonHint/Sprite/Label"));
+        Assert.Equal(S(2003), Hint());
         Assert.False(MachineMain.Inst.gameObject.activeSelf);
         Assert.False(UI_Stage.Inst.IsStart);
         p.Do("click \"" + Common + "\" ClosCommonHint");
@@ -196,7 +187,7 @@ public class MachineTests
         Assert.Equal(S(2005), TestGame.Label(Common + "/GetDollHint/Label"));
         Assert.Equal("Lv.5", TestGame.Label(ST + "/Lv/lv"));
         p.Do("click \"" + Common + "\" CloseDollHint");
-        Assert.Equal(S(2122), TestGame.Label(Common + "/FloatHint/Sprite/Label"));
+        Assert.Equal(S(2122), FloatHint());
         Drop(p, Dolls()[0]);
         p.Do("click \"" + Common + "\" CloseDollHint");
         Drop(p, Dolls()[0]);
@@ -216,19 +207,19 @@ public class MachineTests
         p.Do("click \"" + Common + "\" CloseDollHint");
         Assert.Equal(1, GameMain.Inst.GetStageSaveData(1).clearTimes);
         Assert.Equal("Lv.4", TestGame.Label(ST + "/Lv/lv")); // 4 exp left at Lv 3 (43) + 50
-        Assert.Equal(S(2031) + "50", TestGame.Label(Common + "/CommonHint/Sprite/Label"));
+        Assert.Equal(S(2031) + "50", Hint());
         Assert.False(MachineMain.Inst.gameObject.activeSelf);
         p.Do("click \"" + Common + "\" ClosCommonHint");
         Assert.Equal(6, Dolls().Length);
         p.Do("click \"" + ST + "\" ExitCatch \"" + ST + "\"");
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
+        Yes(p);
         OpenInfo(p);
         Assert.Equal(S(2032) + "1", TestGame.Label(Info + "/Compelete"));
         p.Do("click \"" + SP + "\" ClickClearItem");
         Assert.Equal(110, Money);
         Assert.Equal(S(2063), TestGame.Label(Info + "/ClearItem/Get/Label"));
         p.Do("click \"" + SP + "\" ClickClearItem");
-        Assert.Equal(S(2063), TestGame.Label(Common + "/FloatHint/Sprite/Label"));
+        Assert.Equal(S(2063), FloatHint());
         Assert.Equal(110, Money);
     }
 
@@ -244,7 +235,7 @@ public class MachineTests
         p.Do("click \"" + Common + "\" OnConfirmWindowNo");
         Assert.True(MachineMain.Inst.gameObject.activeSelf);
         p.Do("click \"" + ST + "\" ExitCatch \"" + ST + "\"");
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
+        Yes(p);
         Assert.True(MachineMain.Inst == null);
         Assert.True(TestGame.Active(SP));
         OpenInfo(p);
@@ -258,22 +249,22 @@ public class MachineTests
         Player p = Enter();
         DollInst[] old = Dolls();
         p.Do("click \"" + ST + "\" RefreshStageByCoin");
-        Assert.Equal(S(2009).Replace("%v", "100"), TestGame.Label(Common + "/ConfirmWindow/Label"));
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
-        Assert.Equal(S(2003), TestGame.Label(Common + "/CommonHint/Sprite/Label"));
+        Assert.Equal(S(2009).Replace("%v", "100"), Confirm());
+        Yes(p);
+        Assert.Equal(S(2003), Hint());
         p.Do("click \"" + Common + "\" ClosCommonHint");
         Assert.Equal(old, Dolls());
         Money = 150;
         p.Do("click \"" + ST + "\" RefreshStageByCoin");
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
+        Yes(p);
         Assert.Equal(50, Money);
         p.Do("click \"" + Common + "\" ClosCommonHint");
         Assert.All(old, d => Assert.True(d == null));
         old = Dolls();
         Assert.Equal(6, old.Length);
         p.Do("click \"" + ST + "\" RefreshStage");
-        Assert.Equal(S(2008), TestGame.Label(Common + "/ConfirmWindow/Label"));
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
+        Assert.Equal(S(2008), Confirm());
+        Yes(p);
         p.Step(2);
         p.Do("click \"" + Common + "\" ClosCommonHint");
         Assert.All(old, d => Assert.True(d == null));
@@ -289,7 +280,7 @@ public class MachineTests
         Vector3 before = GameObject.Find(ST + "/Status/JoyStick/_back").transform.position;
         p.Do("click \"" + ST + "\" ClickSwitch");
         Assert.Equal(0, GameMain.saveData.LR);
-        Assert.Equal(S(2189), TestGame.Label(Common + "/FloatHint/Sprite/Label"));
+        Assert.Equal(S(2189), FloatHint());
         p.Do("press " + At(before.x, before.y)); // where the stick was: nothing moves
         p.Do("move " + At(before.x + 1, before.y));
         p.Step(0.5f);

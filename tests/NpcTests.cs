@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class NpcTests
 {
@@ -21,8 +22,6 @@ public class NpcTests
         p.Do("click \"" + TestGame.Main + "/Scroll View/Grid/" + scene + "/House/" + house + "\" " + method);
     }
 
-    internal static string S(uint id) { return DataTableManager.GetTableString(id); }
-
     static string Speaker() { return TestGame.Label(Dialog + "/_Name"); }
 
     // The dialogue's current line, typed out in full.
@@ -31,12 +30,6 @@ public class NpcTests
         p.Do("click \"" + Dialog + "\" OnBackClicked");
         return TestGame.Label(Dialog + "/_TextContent").TrimEnd();
     }
-
-    static void Yes(Player p) { p.Do("click \"" + TestGame.Common + "\" OnConfirmWindowYes"); }
-
-    static string Confirm() { return TestGame.Label(TestGame.Common + "/ConfirmWindow/Label"); }
-
-    static string Hint() { return TestGame.Label(TestGame.Common + "/CommonHint/Sprite/Label"); }
 
     static int Count(ushort id) { return ItemManager.GetItemTotaly(id); }
 
@@ -185,7 +178,7 @@ public class NpcTests
         Yes(p);
         Assert.Equal(0, Count(2605));
         Assert.Equal(1, Npc(210).v2);
-        if (TestGame.Label(TestGame.Common + "/FloatHint/Sprite/Label") != S(2163))
+        if (FloatHint() != S(2163))
         {
             string got = GameObject.Find(TestGame.Common + "/GetItemHint/Grid").transform.GetChild(0).Find("Name").GetComponent<UILabel>().text;
             EffectData e = DataTableManager.GetEffectGroup(55).Find(x => DataTableManager.GetItemData(x.ParmB).GetName() == got);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class SaveTests
 {
@@ -24,7 +25,7 @@ public class SaveTests
         int money = GameMain.saveData.Money;
         p.Do("click \"" + TestGame.Main + "\" ClickAdd \"" + TestGame.Main + "/Scroll View/Grid/Scene1\"");
         TestGame.ReadDialogue(p);
-        p.Do("click \"" + TestGame.Common + "\" OnConfirmWindowYes");
+        Yes(p);
         TestGame.ReadDialogue(p);
         Assert.Equal(1, GameMain.Inst.GetNpcLv(202).v1);
         Assert.True(GameMain.saveData.Money < money);

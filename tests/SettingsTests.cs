@@ -1,25 +1,23 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class SettingsTests
 {
     const string Set = "UI Root/UI_Settings";
-    const string Hint = TestGame.Common + "/CommonHint/Sprite/Label";
-
-    public static void Menu(Player p, int n) { p.Do("click \"" + TestGame.Common + "\" ClickMenus \"" + TestGame.Common + "/Menus/Grid/" + n + "\""); }
 
     public static void Upload(Player p)
     {
         Menu(p, 4);
         p.Do("click \"" + Set + "\" ClickUpload");
-        p.Do("click \"" + TestGame.Common + "\" OnConfirmWindowYes");
-        SocialTests.Until(p, () => TestGame.Label(Hint) == Account(GameMain.saveData.Pwd));
+        Yes(p);
+        SocialTests.Until(p, () => Hint() == Account(GameMain.saveData.Pwd));
     }
 
     static string Account(string pwd)
     {
-        return DataTableManager.GetTableString(2068).Replace("%a", GameMain.saveData.UID.ToString("N0")).Replace("%b", pwd);
+        return S(2068).Replace("%a", GameMain.saveData.UID.ToString("N0")).Replace("%b", pwd);
     }
 
     [Fact]
@@ -32,9 +30,9 @@ public class SettingsTests
         p.Do("click \"" + Set + "\" Close");
         Menu(p, 2);
         Assert.Equal(0, GameMain.saveData.LanguageSet);
-        Assert.Equal(DataTableManager.GetTableString(2171), TestGame.Label(TestGame.Common + "/Menus/Grid/0/Label"));
+        Assert.Equal(S(2171), TestGame.Label(TestGame.Common + "/Menus/Grid/0/Label"));
         Assert.NotEqual(english, TestGame.Label(town));
-        Assert.Equal(DataTableManager.GetTableString(2053).Replace("%v", (GameMain.Inst.GetEvaRateValue() * 100f).ToString("0.00")), TestGame.Label(town));
+        Assert.Equal(S(2053).Replace("%v", (GameMain.Inst.GetEvaRateValue() * 100f).ToString("0.00")), TestGame.Label(town));
         TestGame.Boot(null, EngineHost.PersistentDataPath);
         Assert.Equal(0, GameMain.saveData.LanguageSet);
     }
@@ -45,11 +43,11 @@ public class SettingsTests
         Player p = TestGame.Town();
         Menu(p, 4);
         p.Do("click \"" + Set + "\" ClickPwd");
-        Assert.Equal(DataTableManager.GetTableString(2069), TestGame.Label(Hint));
+        Assert.Equal(S(2069), Hint());
         Assert.False(TestGame.Active(Set + "/ChPwd"));
         p.Do("type \"" + Set + "/Panel/Name/Input\" a;b");
         p.Do("click \"" + Set + "\" OnChangeName");
-        Assert.Equal(DataTableManager.GetTableString(2015), TestGame.Label(Hint));
+        Assert.Equal(S(2015), Hint());
         Assert.Equal("Tester", GameMain.saveData.PlayerName);
         p.Do("type \"" + Set + "/Panel/Name/Input\" Bob");
         p.Do("click \"" + Set + "\" OnChangeName");
@@ -91,15 +89,15 @@ public class SettingsTests
                 p.Do("type \"" + Set + "/ChPwd/New1/Input\" 123456");
                 p.Do("type \"" + Set + "/ChPwd/New2/Input\" " + c.Item2);
                 p.Do("click \"" + Set + "\" ClickPwdUpload");
-                string text = DataTableManager.GetTableString(c.Item3);
-                SocialTests.Until(p, () => TestGame.Label(Hint) == text);
+                string text = S(c.Item3);
+                SocialTests.Until(p, () => Hint() == text);
                 Assert.Equal(pwd, GameMain.saveData.Pwd);
             }
             p.Do("click \"" + Set + "\" ClickPwd");
             p.Do("type \"" + Set + "/ChPwd/Old/Input\" " + pwd);
             p.Do("click \"" + Set + "\" ClickPwdUpload");
             SocialTests.Until(p, () => GameMain.saveData.Pwd == "123456");
-            Assert.Equal(Account("123456"), TestGame.Label(Hint));
+            Assert.Equal(Account("123456"), Hint());
         }
     }
 }

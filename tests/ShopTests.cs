@@ -1,6 +1,5 @@
-using System.Globalization;
-using UnityEngine;
 using Xunit;
+using static TestGame;
 using static TownTests;
 
 public class ShopTests
@@ -17,19 +16,13 @@ public class ShopTests
     {
         Player p = TestGame.Town();
         Unlock(202, 203);
-        TownMenu(p);
+        Menu(p, 2);
         p.Do("click \"" + G + "/Scene1/House/Otter_lv1\" ClickOtter");
         TestGame.ReadDialogue(p);
         return p;
     }
 
-    static void BuyRow(Player p, int row)
-    {
-        Vector3 at = UI_Shops.Inst._Items[row].transform.position;
-        p.Do("press " + at.x.ToString(CultureInfo.InvariantCulture) + " " + at.y.ToString(CultureInfo.InvariantCulture));
-        p.Do("click \"" + Shops + "\" OnPanelClick");
-        p.Do("release");
-    }
+    static void BuyRow(Player p, int row) { TapAt(p, UI_Shops.Inst._Items[row].transform.position, Shops); }
 
     [Fact]
     public void UnlockingOtterTakesItsPriceAndItsShopUpgrades()
@@ -37,9 +30,9 @@ public class ShopTests
         Player p = TestGame.Town();
         GameMain.saveData.Money = 29;
         AddButton(p, "Scene1");
-        Assert.Equal(Str(2027).Replace("%v", "30"), TestGame.Label(C + "/ConfirmWindow/Label"));
+        Assert.Equal(S(2027).Replace("%v", "30"), Confirm());
         Yes(p);
-        Assert.Equal(Str(2003), Hint());
+        Assert.Equal(S(2003), Hint());
         Assert.Equal(0, GameMain.Inst.GetNpcLv(202).v1);
         GameMain.saveData.Money = 1000;
         AddButton(p, "Scene1");
@@ -59,14 +52,14 @@ public class ShopTests
         Assert.Equal(975, GameMain.saveData.Money);
         Assert.Equal("0/35", TestGame.Label(Shops + "/Panel/Rent/CoinText"));
         p.Do("click \"" + Shops + "\" ClickUpgrade");
-        Assert.StartsWith(Str(2027).Replace("%v", "200 z "), TestGame.Label(C + "/ConfirmWindow/Label"));
+        Assert.StartsWith(S(2027).Replace("%v", "200 z "), Confirm());
         Yes(p);
         Assert.Equal(2, GameMain.Inst.GetNpcLv(202).v1);
         Assert.Equal(2, GameMain.Inst.GetHouseSaveData(2002).Home_Lv);
         Assert.Equal(775, GameMain.saveData.Money);
         GameMain.Inst.GetNpcLv(202).v1 = 10;
         p.Do("click \"" + Shops + "\" ClickUpgrade");
-        Assert.Equal(Str(2115), Hint());
+        Assert.Equal(S(2115), Hint());
     }
 
     [Fact]
@@ -78,7 +71,7 @@ public class ShopTests
         Assert.False(TestGame.Active(G + "/Scene5"));
         GameMain.saveData.Money = 1000;
         AddButton(p, "Scene4");
-        Assert.Equal(Str(2027).Replace("%v", "200"), TestGame.Label(C + "/ConfirmWindow/Label"));
+        Assert.Equal(S(2027).Replace("%v", "200"), Confirm());
         Yes(p);
         TestGame.ReadDialogue(p);
         Assert.Equal(1, GameMain.Inst.GetNpcLv(204).v1);
@@ -102,21 +95,21 @@ public class ShopTests
         Player p = OtterShop();
         GameMain.saveData.Money = 1000;
         BuyRow(p, 0);
-        Assert.StartsWith(DataTableManager.GetItemData(3002).GetName(), TestGame.Label(C + "/ConfirmWindow/Label"));
+        Assert.StartsWith(DataTableManager.GetItemData(3002).GetName(), Confirm());
         Yes(p);
         Assert.Equal(500, GameMain.saveData.Money);
         Assert.Equal(1, ItemManager.GetItemTotaly(3002));
         Assert.True(UI_Shops.Inst._Items[0]._Lock.activeSelf);
         BuyRow(p, 0);
-        Assert.Equal(Str(2035), Hint());
+        Assert.Equal(S(2035), Hint());
         BuyRow(p, 1);
         Yes(p);
         Assert.Equal(400, GameMain.saveData.Money);
         Assert.False(UI_Shops.Inst._Items[1]._Lock.activeSelf);
-        Assert.Equal(2, Player.Show(Shops + "/_grid").Split("[label \"" + Str(2035) + "\"]").Length);
+        Assert.Equal(2, Player.Show(Shops + "/_grid").Split("[label \"" + S(2035) + "\"]").Length);
         GameMain.saveData.Money = 99;
         BuyRow(p, 1);
-        Assert.Equal(Str(2003), Hint());
+        Assert.Equal(S(2003), Hint());
         Assert.Equal(1, ItemManager.GetItemTotaly(2605));
     }
 
@@ -128,14 +121,14 @@ public class ShopTests
         int money = GameMain.saveData.Money;
         Assert.Equal("0/2", row._ByVideo.Find("Text").GetComponent<UILabel>().text);
         BuyRow(p, 2);
-        Assert.Equal(Str(2088).Replace("%v", " 2 "), TestGame.Label(C + "/ConfirmWindow/Label"));
+        Assert.Equal(S(2088).Replace("%v", " 2 "), Confirm());
         Yes(p);
         p.Step(1.5f);
         Assert.Equal("1/2", row._ByVideo.Find("Text").GetComponent<UILabel>().text);
-        Assert.Equal(Str(2089).Replace("%v", " 1 "), TestGame.Label(C + "/FloatHint/Sprite/Label"));
+        Assert.Equal(S(2089).Replace("%v", " 1 "), FloatHint());
         Assert.Equal(money, GameMain.saveData.Money);
         BuyRow(p, 2);
-        Assert.Equal(Str(2088).Replace("%v", " 1 "), TestGame.Label(C + "/ConfirmWindow/Label"));
+        Assert.Equal(S(2088).Replace("%v", " 1 "), Confirm());
         Yes(p);
         p.Step(1.5f);
         Assert.Equal(money + 100, GameMain.saveData.Money);

@@ -4,11 +4,10 @@ using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class SocialTests
 {
-    const string Hint = TestGame.Common + "/CommonHint/Sprite/Label";
-
     // Runs frames while real time passes, so the server stand-in's replies arrive.
     public static void Until(Player p, Func<bool> done, int ms = 8000)
     {
@@ -27,12 +26,7 @@ public class SocialTests
         return p;
     }
 
-    static void Tap(Player p, string screen, string cell)
-    {
-        p.Do("press \"" + screen + "/_grid/" + cell + "\"");
-        p.Do("click \"" + screen + "\" OnPanelClick");
-        p.Do("release");
-    }
+    static void Tap(Player p, string screen, string cell) { TapAt(p, screen + "/_grid/" + cell, screen); }
 
     [Fact]
     public void HelpListsEntriesShowsHintOpensUrlAndDailyReward()
@@ -42,16 +36,16 @@ public class SocialTests
         TestGame.ReadDialogue(p);
         string help = "UI Root/UI_Help";
         foreach (EffectData e in DataTableManager.GetEffectGroup(255))
-            Assert.Equal(DataTableManager.GetTableString(e.ParmA), TestGame.Label(help + "/_grid/" + e.ID + "/Label"));
+            Assert.Equal(S(e.ParmA), TestGame.Label(help + "/_grid/" + e.ID + "/Label"));
         Tap(p, help, "65001");
-        Assert.Equal(DataTableManager.GetTableString(60411), TestGame.Label(Hint));
+        Assert.Equal(S(60411), Hint());
         string opened = null;
         Action<string> onUrl = u => opened = u;
         EngineHost.UrlOpened += onUrl;
         Tap(p, help, "65004");
-        p.Do("click \"" + TestGame.Common + "\" OnConfirmWindowYes");
+        Yes(p);
         EngineHost.UrlOpened -= onUrl;
-        Assert.Equal(DataTableManager.GetTableString(60421), opened);
+        Assert.Equal(S(60421), opened);
         int money = GameMain.saveData.Money;
         Tap(p, help, "65005");
         Assert.True(TestGame.Active("UI Root/UI_DayReward/Panel"));
@@ -69,14 +63,14 @@ public class SocialTests
             Player p = ServerTown(url);
             Until(p, () => GameMain.Inst.UIInst.ContainsKey("UI_DayReward"));
             Assert.Equal(1, GameMain.saveData.login_days);
-            Assert.Equal(DataTableManager.GetTableString(2188), TestGame.Label("UI Root/UI_DayReward/_grid/Child0/Day"));
+            Assert.Equal(S(2188), TestGame.Label("UI Root/UI_DayReward/_grid/Child0/Day"));
             int money = GameMain.saveData.Money;
             p.Do("click \"UI Root/UI_DayReward\" Close");
             Assert.Equal(money + 100, GameMain.saveData.Money);
             string days = null;
             Action<string, string, LogType> onLog = (m, s, t) => days = days ?? (m == "1" ? m : null);
             EngineHost.Logged += onLog;
-            p.Do("click \"" + TestGame.Common + "\" ClickMenus \"" + TestGame.Common + "/Menus/Grid/2\"");
+            Menu(p, 2);
             Until(p, () => days != null);
             EngineHost.Logged -= onLog;
             p.Step(1);
@@ -112,7 +106,7 @@ public class SocialTests
             Until(p, () => UI_Post.Inst != null && !TestGame.Active("UI Root/UI_Post/Panel/Loading"));
             string post = "UI Root/UI_Post";
             p.Do("click \"" + post + "\" ClickSend \"" + post + "/_input/Send\"");
-            Assert.Equal(DataTableManager.GetTableString(2095), TestGame.Label(Hint));
+            Assert.Equal(S(2095), Hint());
             p.Do("type \"" + post + "/_input\" Hello");
             p.Do("click \"" + post + "\" ClickSend \"" + post + "/_input/Send\"");
             Until(p, () => UI_Post.Inst._Items[0].gameObject.activeSelf && UI_Post.Inst._Items[0]._Content.text == "Tester: Hello");
@@ -136,7 +130,7 @@ public class SocialTests
             {
                 post._input.value = c.Item1;
                 post.ClickSend(post.gameObject);
-                Assert.Equal(DataTableManager.GetTableString(c.Item2), TestGame.Label(Hint));
+                Assert.Equal(S(c.Item2), Hint());
             }
         }
     }
@@ -149,7 +143,7 @@ public class SocialTests
         {
             SettingsTests.Upload(ServerTown(url));
             Player p = ServerTown(url);
-            SettingsTests.Menu(p, 4);
+            Menu(p, 4);
             p.Do("type \"UI Root/UI_Settings/Panel/Name/Input\" Second");
             p.Do("click \"UI Root/UI_Settings\" OnChangeName");
             SettingsTests.Upload(p);
@@ -158,7 +152,7 @@ public class SocialTests
             RankingItems[] rows = UI_Town.Inst.rankItems.Where(r => r.IsActive).ToArray();
             Assert.Equal(new[] { "Second", "Tester" }, rows.Select(r => r._name.text).OrderBy(n => n));
             RankingItems me = rows.Single(r => r._name.text == "Second");
-            Assert.Equal(DataTableManager.GetTableString(2149) + me._no.text.Substring(3), UI_Town.Inst._Self._no.text);
+            Assert.Equal(S(2149) + me._no.text.Substring(3), UI_Town.Inst._Self._no.text);
         }
     }
 
@@ -170,10 +164,10 @@ public class SocialTests
             TestGame.Town();
             GameMain.Inst.ShowUISingle(UIMember.UI_Town);
             UI_Town.Inst.ShowRank(reply);
-            Assert.Equal(DataTableManager.GetTableString(2087), TestGame.Label("UI Root/UI_Town/Rank/Text"));
+            Assert.Equal(S(2087), TestGame.Label("UI Root/UI_Town/Rank/Text"));
             Assert.True(TestGame.Active("UI Root/UI_Town/Rank/Text"));
             Assert.False(TestGame.Active("UI Root/UI_Town/Rank/Scroll View"));
-            Assert.Equal(DataTableManager.GetTableString(2148), UI_Town.Inst._Self._no.text);
+            Assert.Equal(S(2148), UI_Town.Inst._Self._no.text);
         }
     }
 }

@@ -1,24 +1,18 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class StatusTests
 {
     const string Status = "UI Root/UI_Status", Tags = "UI Root/UI_TagManager", Enhance = "UI Root/UI_Enhance";
-    const string CommonHint = TestGame.Common + "/CommonHint/Sprite/Label", FloatHint = TestGame.Common + "/FloatHint/Sprite/Label";
-
-    static string S(uint id) { return DataTableManager.GetTableString(id); }
-
-    static void Menu(Player p, string n) { BagTests.Menu(p, n); }
-
-    static void PressOn(Player p, Vector3 at) { BagTests.PressOn(p, at); }
 
     [Fact]
     public void AnEquipSlotOpensTheBagWithItsKindOnlyAndShowsTheGearChosenThere()
     {
         Player p = TestGame.Town();
         foreach (ushort id in new ushort[] { 3301, 3101, 1001 }) ItemManager.AddItem(ItemManager.CreateItem(id, 1));
-        Menu(p, "0");
+        Menu(p, 0);
         Assert.Equal(S(53001), TestGame.Label(Status + "/EquipPanel/0/Name"));
         Transform accessory = UI_Status.Inst._Equips[2];
         Assert.Equal(S(2060), accessory.Find("Title").GetComponent<UILabel>().text);
@@ -33,31 +27,26 @@ public class StatusTests
         Assert.Equal("glasses_01", accessory.Find("Pic").GetComponent<UISprite>().spriteName);
     }
 
-    static void TapFace(Player p, FaceItems f)
-    {
-        PressOn(p, f.transform.position);
-        p.Do("click \"" + Status + "\" ClickFacePanel");
-        p.Do("release");
-    }
+    static void TapFace(Player p, FaceItems f) { TapAt(p, f.transform.position, Status, "ClickFacePanel"); }
 
     [Fact]
     public void ALockedFaceNamesItsTitleAndAnUnlockedOneBecomesTheFace()
     {
         Player p = TestGame.Town();
         GameMain.saveData.Lv = 4;
-        Menu(p, "0");
+        Menu(p, 0);
         FaceItems locked = UI_Status.Inst.faceItems.First(f => f.ID == 5002);
         Assert.True(locked._lock.activeSelf);
         TapFace(p, locked);
-        Assert.Equal(S(2107).Replace("%v", S(60102)), TestGame.Label(CommonHint));
+        Assert.Equal(S(2107).Replace("%v", S(60102)), Hint());
         Assert.Equal(5001, GameMain.saveData.Face_id);
         GameMain.saveData.Lv = 5;
         p.Do("click \"" + Status + "\" Close");
-        Menu(p, "0");
+        Menu(p, 0);
         Assert.False(locked._lock.activeSelf);
         TapFace(p, locked);
         Assert.Equal(5002, GameMain.saveData.Face_id);
-        Assert.Equal(S(2103), TestGame.Label(FloatHint));
+        Assert.Equal(S(2103), FloatHint());
         Assert.False(locked._mask.activeSelf);
         Assert.True(UI_Status.Inst.faceItems.First(f => f.ID == 5001)._mask.activeSelf);
     }
@@ -71,7 +60,7 @@ public class StatusTests
         g.IllasRecord.Clear(); g.EquipsRecord.Clear(); g.StageSaves.Clear(); g.TagSaves.Clear(); g.NpcLv.Clear();
         foreach (ushort id in new ushort[] { 1001, 1002, 1003 }) g.IllasRecord.Add(id, new EffectValues(id, 1, 1));
         for (ushort n = 202; n < 207; n++) g.GetNpcLv(n).v1 = 1;
-        Menu(p, "0");
+        Menu(p, 0);
         p.Do("click \"" + Status + "\" ClickRecordBt");
         Assert.Equal(S(2145), TestGame.Label(Status + "/Bt/Text"));
         Assert.False(TestGame.Active(Status + "/EquipPanel"));
@@ -87,12 +76,7 @@ public class StatusTests
         Assert.False(TestGame.Active(Status + "/_RecoedPanel"));
     }
 
-    static void TapTag(Player p, ushort id)
-    {
-        PressOn(p, UI_TagManager.Inst._items.First(t => t.eData.ID == id).transform.position);
-        p.Do("click \"" + Tags + "\" ClickPanel");
-        p.Do("release");
-    }
+    static void TapTag(Player p, ushort id) { TapAt(p, UI_TagManager.Inst._items.First(t => t.eData.ID == id).transform.position, Tags, "ClickPanel"); }
 
     [Fact]
     public void ChoosingAnUnlockedTagShowsItInTownAndALockedOneNamesItsCondition()
@@ -104,9 +88,9 @@ public class StatusTests
         TapTag(p, 1705);
         Assert.Equal(1705, GameMain.saveData.Tag_id);
         Assert.Equal(S(60105), TestGame.Label(TestGame.Main + "/Status/Info/Tag/statu"));
-        Assert.Equal(S(2104).Replace("%v", S(60105)), TestGame.Label(FloatHint));
+        Assert.Equal(S(2104).Replace("%v", S(60105)), FloatHint());
         TapTag(p, 1702);
-        Assert.Equal(S(60112).Replace("%v", "5"), TestGame.Label(CommonHint));
+        Assert.Equal(S(60112).Replace("%v", "5"), Hint());
         Assert.Equal(1705, GameMain.saveData.Tag_id);
     }
 
@@ -122,16 +106,16 @@ public class StatusTests
         g.GetNpcLv(202).v1 = g.GetNpcLv(203).v1 = g.GetNpcLv(202).v2 = 1;
         ushort[] tags = { 1701, 1702, 1703, 1704, 1705, 1706, 1707, 1708 };
         System.Func<bool[]> met = () => tags.Select(t => UI_TagManager.CheckTagCondictions(DataTableManager.GetEffDataData(t))).ToArray();
-        Menu(p, "2");
+        Menu(p, 2);
         Assert.Equal(new[] { true, false, false, false, false, false, false, false }, met());
         GameMain.saveData.Lv = 5;
         GameMain.saveData.Money = 0;
         ItemManager.AddItem(ItemManager.CreateItem(3201, 1));
         g.GetNpcLv(204).v1 = g.GetNpcLv(202).v2 = 2;
-        Menu(p, "2");
-        Assert.Equal(S(2106), TestGame.Label(FloatHint));
+        Menu(p, 2);
+        Assert.Equal(S(2106), FloatHint());
         GameMain.saveData.Money = 10000;
-        Menu(p, "2");
+        Menu(p, 2);
         GameMain.saveData.Money = 5;
         Assert.Equal(new[] { true, true, true, true, true, true, false, true }, met());
     }
@@ -141,7 +125,7 @@ public class StatusTests
         Player p = TestGame.Town();
         GameMain.saveData.Money = money;
         foreach (ushort n in new ushort[] { 202, 203, 204 }) GameMain.Inst.GetNpcLv(n).v1 = 1;
-        Menu(p, "2");
+        Menu(p, 2);
         p.Do("click \"" + TestGame.Main + "/Scroll View/Grid/Scene4/House/Eli_1\" ClickEli");
         TestGame.ReadDialogue(p);
         return p;
@@ -150,7 +134,7 @@ public class StatusTests
     static void Do(Player p, string handler, bool yes = false)
     {
         p.Do("click \"" + Enhance + "\" " + handler);
-        if (yes) p.Do("click \"" + TestGame.Common + "\" OnConfirmWindowYes");
+        if (yes) Yes(p);
     }
 
     [Fact]
@@ -189,10 +173,10 @@ public class StatusTests
         Player p = Eli(10);
         ItemManager.AddItem(ItemManager.CreateItem(1001, 1));
         Do(p, "ByCoin");
-        Assert.Equal(S(2150), TestGame.Label(CommonHint));
+        Assert.Equal(S(2150), Hint());
         Do(p, "ClickShowItem");
         BagTests.Tap(p, 1001);
-        Assert.Equal(S(2153), TestGame.Label(CommonHint));
+        Assert.Equal(S(2153), Hint());
         Assert.True(TestGame.Active("UI Root/UI_Items"));
         BagTests.Tap(p, 3001);
         ItemUnit claw = GameMain.Inst.ItemPack[BagTests.Uid(3001)];
@@ -201,17 +185,17 @@ public class StatusTests
         {
             claw.iab.ens = c.ens;
             Do(p, c.handler);
-            Assert.Equal(S(c.hint), TestGame.Label(CommonHint));
+            Assert.Equal(S(c.hint), Hint());
             Assert.Null(UI_Common.Inst.onConfirmYes);
         }
         Do(p, "Upgrade", true);
-        Assert.Equal(S(2003), TestGame.Label(CommonHint));
+        Assert.Equal(S(2003), Hint());
         Assert.Equal(1, GameMain.Inst.GetNpcLv(204).v1);
         GameMain.Inst.GetNpcLv(204).v1 = 10;
         Do(p, "Upgrade");
-        Assert.Equal(S(2115), TestGame.Label(CommonHint));
+        Assert.Equal(S(2115), Hint());
         Do(p, "OnRent");
-        Assert.Equal(S(2020), TestGame.Label(FloatHint));
+        Assert.Equal(S(2020), FloatHint());
         Assert.Equal(10, GameMain.saveData.Money);
     }
 }

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static TestGame;
 
 public class StoreAdTests
 {
@@ -35,15 +35,7 @@ public class StoreAdTests
     static Transform Cell(int i) { return GameObject.Find(Grid).transform.GetChild(i); }
 
     // Taps product cell i: the finger on the cell, the screen's panel handler, then the finger up.
-    static void Tap(Player p, int i)
-    {
-        Vector3 at = Cell(i).position;
-        p.Do(string.Format(CultureInfo.InvariantCulture, "press {0} {1}", at.x, at.y));
-        p.Do("click \"UI Root/UI_IAP\" OnPanelClick");
-        p.Do("release");
-    }
-
-    static string Hint() { return TestGame.Label(C + "/CommonHint/Sprite/Label"); }
+    static void Tap(Player p, int i) { TapAt(p, Cell(i).position, "UI Root/UI_IAP"); }
 
     [Fact]
     public void IapListsProductsAndTheStoreRefusesThePurchase()
@@ -52,14 +44,14 @@ public class StoreAdTests
         List<EffectData> products = DataTableManager.GetEffectGroup(60);
         Assert.Equal(products.Count, GameObject.Find(Grid).transform.childCount);
         for (int i = 0; i < products.Count; i++)
-            Assert.Equal(DataTableManager.GetTableString((ushort)products[i].ParmH), Cell(i).Find("_name").GetComponent<UILabel>().text);
+            Assert.Equal(S((ushort)products[i].ParmH), Cell(i).Find("_name").GetComponent<UILabel>().text);
         Assert.False(TestGame.Active(C + "/Menus"));
         int items = GameMain.Inst.ItemPack.Count;
 
         Tap(p, 1);
-        Assert.Contains(DataTableManager.GetTableString((ushort)products[1].ParmH), TestGame.Label(C + "/ConfirmWindow/Label"));
-        p.Do("click \"" + C + "\" OnConfirmWindowYes");
-        Assert.Equal(DataTableManager.GetTableString(2183), Hint());
+        Assert.Contains(S((ushort)products[1].ParmH), Confirm());
+        Yes(p);
+        Assert.Equal(S(2183), Hint());
         Assert.False(TestGame.Active(C + "/LoadingFlower"));
         Assert.Equal(items, GameMain.Inst.ItemPack.Count);
         Assert.False(ItemManager.CheckHasItem(products[1].ParmA));
@@ -78,14 +70,14 @@ public class StoreAdTests
             Assert.Equal("$0.99", Cell(0).Find("_Price").GetComponent<UILabel>().text);
 
             Tap(p, 0);
-            p.Do("click \"" + C + "\" OnConfirmWindowYes");
+            Yes(p);
             Assert.True(ItemManager.CheckHasItem(oneTime.ParmA));
             Assert.Contains(SaveLoadData.LoadDataJ().ItemPack, i => i.id == oneTime.ParmA);
             Assert.True(TestGame.Active(C + "/GetItemHint"));
 
             Tap(p, 0);
             Assert.False(TestGame.Active(C + "/ConfirmWindow"));
-            Assert.Equal(DataTableManager.GetTableString(2066), Hint());
+            Assert.Equal(S(2066), Hint());
         }
         finally { UnityPurchasing.StoreFactory = unpaid; }
     }
@@ -98,16 +90,16 @@ public class StoreAdTests
         p.Do("click \"" + M + "\" ClickGo \"" + M + "/Status/Go\"");
         Assert.False(TestGame.Active(C + "/CommonUI/AdBanner"));
 
-        string rewarded = DataTableManager.GetTableString(2110);
+        string rewarded = S(2110);
         p.Do("click \"" + M + "/StagePanel\" RefreshAllStages");
-        p.Do("click \"" + C + "\" OnConfirmWindowYes");
+        Yes(p);
         p.Step(0.5f);
         Assert.Equal(0, GameMain.saveData.AD_Vungle);
-        Assert.NotEqual(rewarded, TestGame.Label(C + "/FloatHint/Sprite/Label"));
+        Assert.NotEqual(rewarded, FloatHint());
         Assert.False(SoundManager.Inst.gameObject.activeSelf);
         p.Step(1f);
         Assert.Equal(1, GameMain.saveData.AD_Vungle);
-        Assert.Equal(rewarded, TestGame.Label(C + "/FloatHint/Sprite/Label"));
+        Assert.Equal(rewarded, FloatHint());
         Assert.True(SoundManager.Inst.gameObject.activeSelf);
         Assert.False(ADManager.Inst.IsAdReady);
         ADManager.Inst.CheckRewardIsReady();

@@ -36,7 +36,7 @@ public static class TestGame
         Player p = Boot(server, dataDir);
         p.Do("type \"" + Login + "/CreateUser/Input\" " + name);
         p.Do("click \"" + Login + "\" ClickConfirmName");
-        p.Do("click \"" + Common + "\" OnConfirmWindowYes");
+        Yes(p);
         ReadDialogue(p);
         p.Step(8f);
         return p;
@@ -76,4 +76,41 @@ public static class TestGame
     public static string Label(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
 
     public static bool Active(string path) { return GameObject.Find(path).activeSelf; }
+
+    /// <summary>A text from the string table.</summary>
+    public static string S(uint id) { return DataTableManager.GetTableString(id); }
+
+    /// <summary>The common hint's text.</summary>
+    public static string Hint() { return Label(Common + "/CommonHint/Sprite/Label"); }
+
+    /// <summary>The floating hint's text.</summary>
+    public static string FloatHint() { return Label(Common + "/FloatHint/Sprite/Label"); }
+
+    /// <summary>The confirm window's question.</summary>
+    public static string Confirm() { return Label(Common + "/ConfirmWindow/Label"); }
+
+    /// <summary>Answers the confirm window yes.</summary>
+    public static void Yes(Player p) { p.Do("click \"" + Common + "\" OnConfirmWindowYes"); }
+
+    /// <summary>Taps menu button n (0 status, 1 bag, 2 town, 4 settings).</summary>
+    public static void Menu(Player p, int n) { p.Do("click \"" + Common + "\" ClickMenus \"" + Common + "/Menus/Grid/" + n + "\""); }
+
+    /// <summary>A point as the press and move lines take it: "x y" in the invariant culture.</summary>
+    public static string At(float x, float y) { return FormattableString.Invariant($"{x} {y}"); }
+
+    /// <summary>Taps a list cell: the pointer down at the cell, the screen's handler (it reads the pointer), the pointer up.</summary>
+    public static void TapAt(Player p, Vector3 at, string screen, string handler = "OnPanelClick")
+    {
+        p.Do("press " + At(at.x, at.y));
+        p.Do("click \"" + screen + "\" " + handler);
+        p.Do("release");
+    }
+
+    /// <summary>Taps the list cell at path cell: pressed on it, the screen's panel handler, released.</summary>
+    public static void TapAt(Player p, string cell, string screen)
+    {
+        p.Do("press \"" + cell + "\"");
+        p.Do("click \"" + screen + "\" OnPanelClick");
+        p.Do("release");
+    }
 }

@@ -2,18 +2,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class TownTests
 {
     internal const string M = TestGame.Main, G = M + "/Scroll View/Grid", C = TestGame.Common;
-
-    internal static string Str(uint id) { return DataTableManager.GetTableString(id); }
-
-    internal static string Hint() { return TestGame.Label(C + "/CommonHint/Sprite/Label"); }
-
-    internal static void Yes(Player p) { p.Do("click \"" + C + "\" OnConfirmWindowYes"); }
-
-    internal static void TownMenu(Player p) { p.Do("click \"" + C + "\" ClickMenus \"" + C + "/Menus/Grid/2\""); }
 
     static string Center() { return UI_Main.Inst.GetCenterScene().name; }
 
@@ -41,11 +34,11 @@ public class TownTests
         Assert.Equal("icon_101", GameObject.Find(M + "/Status/Arrows/Right/Sprite").GetComponent<UISprite>().spriteName);
         Vector3 at = GameObject.Find(G + "/Scene3/House/Player_lv1").transform.position;
         p.Do("press \"" + G + "/Scene3/House/Player_lv1\"");
-        p.Do("move " + (at.x + 100) + " " + (at.y + 400));
+        p.Do("move " + At(at.x + 100, at.y + 400));
         p.Do("release");
         Assert.Equal("Scene1", Center());
         p.Do("press \"" + G + "/Scene3/House/Player_lv1\"");
-        p.Do("move " + (at.x + 100) + " " + at.y);
+        p.Do("move " + At(at.x + 100, at.y));
         p.Do("release");
         Assert.Equal("Scene3", Center());
         Assert.False(TestGame.Active(G + "/Scene2"));
@@ -82,7 +75,7 @@ public class TownTests
         Unlock(202, 203);
         GameMain.Inst.GetNpcLv(202).v1 = 9;
         GameMain.saveData.Money = 5000;
-        TownMenu(p);
+        Menu(p, 2);
         p.Do("click \"" + G + "/Scene1/House/Otter_lv2\" ClickOtter");
         TestGame.ReadDialogue(p);
         p.Do("click \"UI Root/UI_Shops\" ClickUpgrade");
@@ -111,18 +104,18 @@ public class TownTests
         EngineHost.UrlOpened += onUrl;
         GameMain.Inst.updateInfo.Android_Build_Version = GameMain.Inst.BuildVersion + 1;
         GameMain.Inst.updateInfo.Android_Url_En = "https://store.example/claw";
-        TownMenu(p);
+        Menu(p, 2);
         Assert.True(TestGame.Active(C + "/UpdateInfo"));
-        Assert.Equal(Str(2134), TestGame.Label(C + "/UpdateInfo/Version"));
+        Assert.Equal(S(2134), TestGame.Label(C + "/UpdateInfo/Version"));
         p.Do("click \"" + C + "\" GoUpdate");
-        Assert.StartsWith("https://store.example/claw\n", TestGame.Label(C + "/ConfirmWindow/Label"));
+        Assert.StartsWith("https://store.example/claw\n", Confirm());
         Yes(p);
         EngineHost.UrlOpened -= onUrl;
         Assert.Equal("https://store.example/claw", opened);
         p.Do("click \"" + C + "\" GoUpdate");
         p.Do("click \"" + C + "\" OnConfirmWindowNo");
         Assert.False(TestGame.Active(C + "/UpdateInfo"));
-        TownMenu(p);
+        Menu(p, 2);
         Assert.False(TestGame.Active(C + "/UpdateInfo"));
     }
 
@@ -150,7 +143,7 @@ public class TownTests
         Assert.Equal(money + 10, GameMain.saveData.Money);
         Assert.Equal("0/25", TestGame.Label(Coin + "/_amount"));
         p.Do("click \"" + Coin + "\" ClickGet");
-        Assert.Equal(Str(2020), TestGame.Label(C + "/FloatHint/Sprite/Label"));
+        Assert.Equal(S(2020), FloatHint());
         HouseAged(2001, 600);
         OpenHouse(p);
         OpenHouse(p);
@@ -159,7 +152,7 @@ public class TownTests
         GameMain.saveData.Money = 29;
         p.Do("click \"" + Coin + "\" ClickUpgrade");
         Yes(p);
-        Assert.Equal(Str(2003), Hint());
+        Assert.Equal(S(2003), Hint());
         GameMain.saveData.Money = 1000;
         p.Do("click \"" + Coin + "\" ClickUpgrade");
         Yes(p);
@@ -173,7 +166,7 @@ public class TownTests
         Assert.Equal("Player_lv2", GameObject.Find(G + "/Scene3/House").transform.GetChild(0).name);
         hs.Home_Lv = 150;
         p.Do("click \"" + Coin + "\" ClickUpgrade");
-        Assert.Equal(Str(2115), Hint());
+        Assert.Equal(S(2115), Hint());
     }
 
     [Fact]
@@ -187,7 +180,7 @@ public class TownTests
         OpenHouse(p);
         Assert.True(TestGame.Active(Coin + "/Video"));
         p.Do("click \"" + Coin + "\" ClickVideoButton");
-        Assert.Equal(Str(2021), TestGame.Label(C + "/ConfirmWindow/Label"));
+        Assert.Equal(S(2021), Confirm());
         Yes(p);
         Assert.False(SoundManager.Inst.gameObject.activeSelf);
         SoundManager.Inst.PlaySound("money2");
@@ -197,7 +190,7 @@ public class TownTests
         Assert.True(SoundManager.Inst.gameObject.activeSelf);
         Assert.Equal(hs.GetCoinMax(), hs.Cur_Coin);
         Assert.Equal(1, GameMain.saveData.Video_count);
-        Assert.Equal(Str(2023), TestGame.Label(C + "/FloatHint/Sprite/Label"));
+        Assert.Equal(S(2023), FloatHint());
         SoundManager.Inst.PlaySound("money2");
         EngineHost.SoundPlayed -= onSound;
         Assert.Equal(1, played);
@@ -211,11 +204,11 @@ public class TownTests
         Unlock(202);
         HouseSave home = HouseAged(2001, 10.5), otter = HouseAged(2002, 10.5);
         int money = GameMain.saveData.Money;
-        TownMenu(p);
+        Menu(p, 2);
         Assert.True(TestGame.Active(M + "/_GetAllBts"));
         Assert.True(TestGame.Active(G + "/Scene3/Get"));
         p.Do("click \"" + M + "\" ClickGetAll");
-        Assert.EndsWith("15 z", TestGame.Label(C + "/ConfirmWindow/Label"));
+        Assert.EndsWith("15 z", Confirm());
         Yes(p);
         Assert.Equal(money + 15, GameMain.saveData.Money);
         Assert.Equal(0, home.Cur_Coin + otter.Cur_Coin);

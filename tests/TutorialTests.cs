@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class TutorialTests
 {
@@ -11,7 +12,7 @@ public class TutorialTests
     static MissionData M(ushort id) { return DataTableManager.GetMissionData(id); }
 
     // The first line of a dialogue group, as the dialogue box shows it.
-    static string First(ushort group) { return DataTableManager.GetTableString(DataTableManager.GetDialogueGroup(group)[0].ContentID); }
+    static string First(ushort group) { return S(DataTableManager.GetDialogueGroup(group)[0].ContentID); }
 
     // Lets the line finish typing, notes it, then taps the dialogue through.
     static string Says(Player p)
@@ -43,14 +44,14 @@ public class TutorialTests
         Assert.Equal(new byte[] { 1, 1, 0, 0, 0 }, States());
 
         p.Do("click \"UI Root/UI_Stage\" ExitCatch \"UI Root/UI_Stage/Exit\"");
-        p.Do("click \"" + C + "\" OnConfirmWindowYes");
+        Yes(p);
         p.Do("click \"" + TestGame.Main + "\" CloseStagePanel \"" + TestGame.Main + "/StagePanel/Close\"");
-        p.Do("click \"" + C + "\" ClickMenus \"" + C + "/Menus/Grid/2\"");
+        Menu(p, 2);
         Assert.StartsWith(First(M(3).Dialog1), Says(p));
         Mask(p, 3, 1);
         Assert.True(UI_Items.Inst.gameObject.activeSelf);
         Mask(p, 3, 2);
-        p.Do("click \"" + C + "\" OnConfirmWindowYes");
+        Yes(p);
         Assert.Equal(new byte[] { 1, 1, 1, 0, 0 }, States());
         Assert.StartsWith(First(M(3).Dialog2), Says(p));
 
@@ -61,7 +62,7 @@ public class TutorialTests
         Mask(p, 4, 1);
         Assert.Equal(new byte[] { 1, 1, 1, 1, 0 }, States());
         TestGame.ReadDialogue(p);
-        p.Do("click \"" + C + "\" OnConfirmWindowYes");
+        Yes(p);
         Assert.Equal(1, GameMain.Inst.GetNpcLv(202).v1);
 
         TestGame.ReadDialogue(p);
