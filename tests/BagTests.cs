@@ -10,7 +10,7 @@ public class BagTests
     static Player Town(params ushort[] ids)
     {
         Player p = TestGame.Town();
-        foreach (ushort id in ids) ItemManager.AddItem(ItemManager.CreateItem(id, 1));
+        foreach (ushort id in ids) Give(id, 1);
         return p;
     }
 
@@ -19,7 +19,7 @@ public class BagTests
     static void OpenBag(Player p) { Menu(p, 1); }
 
     /// <summary>Taps the bag slot holding item id: the pointer on the slot, then the panel's tap handler.</summary>
-    public static void Tap(Player p, ushort id) { TapAt(p, UI_Items.Inst.Items.First(s => s.IsActive && s.iUnit.Id == id).trans.position, Items, "ClickItemPanel"); }
+    internal static void Tap(Player p, ushort id) { TapAt(p, UI_Items.Inst.Items.First(s => s.IsActive && s.iUnit.Id == id).trans.position, Items, "ClickItemPanel"); }
 
     [Fact]
     public void TappingASlotShowsTheItemAndSellingItPaysItsPrice()

@@ -10,13 +10,6 @@ public class ComponentTests
 {
     const string C = TestGame.Common, M = TestGame.Main;
 
-    static void Unlock(Player p, string scene)
-    {
-        p.Do("click \"" + M + "\" ClickAdd \"" + M + "/Scroll View/Grid/" + scene + "\"");
-        TestGame.ReadDialogue(p);
-        Yes(p);
-    }
-
     [Fact]
     public void ParticlesArePooledAndSoundsPlayAtTheSetVolumes()
     {
@@ -28,7 +21,8 @@ public class ComponentTests
             Player p = TestGame.Town();
             Assert.Contains("bgm_005@0.5", heard);
             GameMain.saveData.Money = 1000;
-            Unlock(p, "Scene1");
+            AddButton(p, "Scene1");
+            Yes(p);
             Transform folder = ParticleManager.Inst.transform.Find("P1001");
             Assert.Equal(1, folder.childCount);
             Transform fx = folder.GetChild(0);
@@ -36,7 +30,8 @@ public class ComponentTests
             Assert.True(fx.gameObject.activeSelf);
             p.Step(1f);
             Assert.False(fx.gameObject.activeSelf);
-            Unlock(p, "Scene2");
+            AddButton(p, "Scene2");
+            Yes(p);
             Assert.Equal(1, folder.childCount);
             Assert.True(fx.gameObject.activeSelf);
 
@@ -163,7 +158,7 @@ public class ComponentTests
         Assert.False(MachineMain.Inst.gameObject.activeSelf);
         p.Step(3f);
         ushort dialogue = (ushort)DataTableManager.GetEffDataData(7002).ParmA;
-        Assert.StartsWith(S(DataTableManager.GetDialogueGroup(dialogue)[0].ContentID), TestGame.Label(C + "/Dialog/_TextContent"));
+        Assert.StartsWith(First(dialogue), TestGame.Label(C + "/Dialog/_TextContent"));
         TestGame.ReadDialogue(p);
         Assert.True(MachineMain.Inst.gameObject.activeSelf);
         string ask = S(2136);

@@ -232,7 +232,7 @@ public class MachineTests
         var left = Dolls().Select(d => d.ID + "@" + d.transform.position.x).OrderBy(x => x).ToList();
         p.Do("click \"" + ST + "\" ExitCatch \"" + ST + "\"");
         Assert.False(MachineMain.Inst.gameObject.activeSelf);
-        p.Do("click \"" + Common + "\" OnConfirmWindowNo");
+        No(p);
         Assert.True(MachineMain.Inst.gameObject.activeSelf);
         p.Do("click \"" + ST + "\" ExitCatch \"" + ST + "\"");
         Yes(p);

@@ -11,7 +11,7 @@ public class NpcTests
     internal static Player Town()
     {
         Player p = TestGame.Town();
-        foreach (ushort id in new ushort[] { 202, 203, 204, 205, 206, 207, 209, 210, 211 }) GameMain.Inst.GetNpcLv(id).v1 = 1;
+        Unlock(202, 203, 204, 205, 206, 207, 209, 210, 211);
         UI_Main.Inst.CheckScenes();
         p.Step(0.1f);
         return p;
@@ -32,8 +32,6 @@ public class NpcTests
     }
 
     static int Count(ushort id) { return ItemManager.GetItemTotaly(id); }
-
-    static void Give(ushort id, ushort n) { ItemManager.AddItem(ItemManager.CreateItem(id, n)); }
 
     internal static bool Open(string ui) { GameObject g; return GameMain.Inst.UIInst.TryGetValue(ui, out g) && g.activeSelf; }
 
@@ -93,7 +91,7 @@ public class NpcTests
             Tap(p, "Scene5", "Bell_1", "ClickBell");
             TestGame.ReadDialogue(p);
             Assert.Equal(S(10062).Replace("%v", name + "x3"), Confirm());
-            p.Do("click \"" + TestGame.Common + "\" OnConfirmWindowNo");
+            No(p);
         }
         Give(1001, 2);
         Tap(p, "Scene5", "Bell_1", "ClickBell");

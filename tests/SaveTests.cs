@@ -23,13 +23,12 @@ public class SaveTests
         Player p = TestGame.Town(null, dir);
         GameMain.Inst.AddMoney(5000, false);
         int money = GameMain.saveData.Money;
-        p.Do("click \"" + TestGame.Main + "\" ClickAdd \"" + TestGame.Main + "/Scroll View/Grid/Scene1\"");
-        TestGame.ReadDialogue(p);
+        AddButton(p, "Scene1");
         Yes(p);
         TestGame.ReadDialogue(p);
         Assert.Equal(1, GameMain.Inst.GetNpcLv(202).v1);
         Assert.True(GameMain.saveData.Money < money);
-        ItemManager.AddItem(ItemManager.CreateItem(1001, 2));
+        Give(1001, 2);
         Assert.Contains(GameMain.Inst.StageSaves.Values, s => s.dolls.Length > 0);
         string before = State();
         Assert.False(p.Do("quit"));

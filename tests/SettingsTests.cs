@@ -7,7 +7,7 @@ public class SettingsTests
 {
     const string Set = "UI Root/UI_Settings";
 
-    public static void Upload(Player p)
+    internal static void Upload(Player p)
     {
         Menu(p, 4);
         p.Do("click \"" + Set + "\" ClickUpload");

@@ -6,12 +6,6 @@ public class ShopTests
 {
     const string Shops = "UI Root/UI_Shops";
 
-    static void AddButton(Player p, string scene)
-    {
-        p.Do("click \"" + M + "\" ClickAdd \"" + G + "/" + scene + "\"");
-        TestGame.ReadDialogue(p);
-    }
-
     static Player OtterShop()
     {
         Player p = TestGame.Town();

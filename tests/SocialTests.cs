@@ -9,7 +9,7 @@ using static TestGame;
 public class SocialTests
 {
     // Runs frames while real time passes, so the server stand-in's replies arrive.
-    public static void Until(Player p, Func<bool> done, int ms = 8000)
+    internal static void Until(Player p, Func<bool> done, int ms = 8000)
     {
         Stopwatch clock = Stopwatch.StartNew();
         while (!done() && clock.ElapsedMilliseconds < ms) { Thread.Sleep(10); p.Step(0); }

@@ -11,7 +11,7 @@ public class StatusTests
     public void AnEquipSlotOpensTheBagWithItsKindOnlyAndShowsTheGearChosenThere()
     {
         Player p = TestGame.Town();
-        foreach (ushort id in new ushort[] { 3301, 3101, 1001 }) ItemManager.AddItem(ItemManager.CreateItem(id, 1));
+        foreach (ushort id in new ushort[] { 3301, 3101, 1001 }) Give(id, 1);
         Menu(p, 0);
         Assert.Equal(S(53001), TestGame.Label(Status + "/EquipPanel/0/Name"));
         Transform accessory = UI_Status.Inst._Equips[2];
@@ -59,7 +59,7 @@ public class StatusTests
         GameMain.saveData.Lv = 50;
         g.IllasRecord.Clear(); g.EquipsRecord.Clear(); g.StageSaves.Clear(); g.TagSaves.Clear(); g.NpcLv.Clear();
         foreach (ushort id in new ushort[] { 1001, 1002, 1003 }) g.IllasRecord.Add(id, new EffectValues(id, 1, 1));
-        for (ushort n = 202; n < 207; n++) g.GetNpcLv(n).v1 = 1;
+        Unlock(202, 203, 204, 205, 206);
         Menu(p, 0);
         p.Do("click \"" + Status + "\" ClickRecordBt");
         Assert.Equal(S(2145), TestGame.Label(Status + "/Bt/Text"));
@@ -83,7 +83,7 @@ public class StatusTests
     {
         Player p = TestGame.Town();
         GameMain.saveData.Lv = 4;
-        foreach (ushort id in new ushort[] { 3002, 3101, 3201 }) ItemManager.AddItem(ItemManager.CreateItem(id, 1));
+        foreach (ushort id in new ushort[] { 3002, 3101, 3201 }) Give(id, 1);
         p.Do("click \"" + TestGame.Main + "\" ClickEdit");
         TapTag(p, 1705);
         Assert.Equal(1705, GameMain.saveData.Tag_id);
@@ -102,7 +102,7 @@ public class StatusTests
         g.EquipsRecord.Clear(); g.NpcLv.Clear(); g.TagSaves.Clear();
         GameMain.saveData.Lv = 4;
         GameMain.saveData.Money = 5;
-        foreach (ushort id in new ushort[] { 3002, 3101 }) ItemManager.AddItem(ItemManager.CreateItem(id, 1));
+        foreach (ushort id in new ushort[] { 3002, 3101 }) Give(id, 1);
         g.GetNpcLv(202).v1 = g.GetNpcLv(203).v1 = g.GetNpcLv(202).v2 = 1;
         ushort[] tags = { 1701, 1702, 1703, 1704, 1705, 1706, 1707, 1708 };
         System.Func<bool[]> met = () => tags.Select(t => UI_TagManager.CheckTagCondictions(DataTableManager.GetEffDataData(t))).ToArray();
@@ -110,7 +110,7 @@ public class StatusTests
         Assert.Equal(new[] { true, false, false, false, false, false, false, false }, met());
         GameMain.saveData.Lv = 5;
         GameMain.saveData.Money = 0;
-        ItemManager.AddItem(ItemManager.CreateItem(3201, 1));
+        Give(3201, 1);
         g.GetNpcLv(204).v1 = g.GetNpcLv(202).v2 = 2;
         Menu(p, 2);
         Assert.Equal(S(2106), FloatHint());
@@ -124,7 +124,7 @@ public class StatusTests
     {
         Player p = TestGame.Town();
         GameMain.saveData.Money = money;
-        foreach (ushort n in new ushort[] { 202, 203, 204 }) GameMain.Inst.GetNpcLv(n).v1 = 1;
+        Unlock(202, 203, 204);
         Menu(p, 2);
         p.Do("click \"" + TestGame.Main + "/Scroll View/Grid/Scene4/House/Eli_1\" ClickEli");
         TestGame.ReadDialogue(p);
@@ -171,7 +171,7 @@ public class StatusTests
     public void EnhanceRefusesWithoutGearCoinsOrForgeLevelAndUpgradeAndRentRefuseToo()
     {
         Player p = Eli(10);
-        ItemManager.AddItem(ItemManager.CreateItem(1001, 1));
+        Give(1001, 1);
         Do(p, "ByCoin");
         Assert.Equal(S(2150), Hint());
         Do(p, "ClickShowItem");

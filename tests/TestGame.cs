@@ -62,6 +62,22 @@ public static class TestGame
         }
     }
 
+    /// <summary>The first line of a dialogue group, as the dialogue box shows it.</summary>
+    public static string First(ushort group) { return S(DataTableManager.GetDialogueGroup(group)[0].ContentID); }
+
+    /// <summary>Unlocks the NPCs' houses at level 1.</summary>
+    public static void Unlock(params ushort[] npcs) { foreach (ushort n in npcs) GameMain.Inst.GetNpcLv(n).v1 = 1; }
+
+    /// <summary>Puts amount of item id in the bag.</summary>
+    public static void Give(ushort id, ushort amount) { ItemManager.AddItem(ItemManager.CreateItem(id, amount)); }
+
+    /// <summary>Taps the Add button of a town scene's locked house and reads the dialogue through.</summary>
+    public static void AddButton(Player p, string scene)
+    {
+        p.Do("click \"" + Main + "\" ClickAdd \"" + Main + "/Scroll View/Grid/" + scene + "\"");
+        ReadDialogue(p);
+    }
+
     /// <summary>The server stand-in on a free 127.0.0.1 port, serving the bundled tables; Url ends in "/".</summary>
     public static GameServer.Server StartServer(out string url)
     {
@@ -91,6 +107,9 @@ public static class TestGame
 
     /// <summary>Answers the confirm window yes.</summary>
     public static void Yes(Player p) { p.Do("click \"" + Common + "\" OnConfirmWindowYes"); }
+
+    /// <summary>Answers the confirm window no.</summary>
+    public static void No(Player p) { p.Do("click \"" + Common + "\" OnConfirmWindowNo"); }
 
     /// <summary>Taps menu button n (0 status, 1 bag, 2 town, 4 settings).</summary>
     public static void Menu(Player p, int n) { p.Do("click \"" + Common + "\" ClickMenus \"" + Common + "/Menus/Grid/" + n + "\""); }

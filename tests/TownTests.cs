@@ -10,11 +10,6 @@ public class TownTests
 
     static string Center() { return UI_Main.Inst.GetCenterScene().name; }
 
-    internal static void Unlock(params ushort[] npcs)
-    {
-        foreach (ushort n in npcs) GameMain.Inst.GetNpcLv(n).v1 = 1;
-    }
-
     [Fact]
     public void InfoPanelAndArrowKeysWalkTheOpenScenes()
     {
@@ -113,7 +108,7 @@ public class TownTests
         EngineHost.UrlOpened -= onUrl;
         Assert.Equal("https://store.example/claw", opened);
         p.Do("click \"" + C + "\" GoUpdate");
-        p.Do("click \"" + C + "\" OnConfirmWindowNo");
+        No(p);
         Assert.False(TestGame.Active(C + "/UpdateInfo"));
         Menu(p, 2);
         Assert.False(TestGame.Active(C + "/UpdateInfo"));

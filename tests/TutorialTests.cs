@@ -11,9 +11,6 @@ public class TutorialTests
 
     static MissionData M(ushort id) { return DataTableManager.GetMissionData(id); }
 
-    // The first line of a dialogue group, as the dialogue box shows it.
-    static string First(ushort group) { return S(DataTableManager.GetDialogueGroup(group)[0].ContentID); }
-
     // Lets the line finish typing, notes it, then taps the dialogue through.
     static string Says(Player p)
     {
