@@ -75,14 +75,9 @@ namespace GameServer
             return server;
         }
 
-        public void Stop()
-        {
-            listener.Close();
-        }
-
         public void Dispose()
         {
-            Stop();
+            listener.Close();
         }
 
         // One request at a time, so the state needs no locks.

@@ -4,32 +4,16 @@ using UnityEngine;
 
 public class UIEventTrigger : MonoBehaviour
 {
-	List<EventDelegate> click, press, release;
+	public List<EventDelegate> onClick { get; } = new List<EventDelegate>();
 
-	public List<EventDelegate> onClick
-	{
-		get { return click ?? (click = new List<EventDelegate>()); }
-	}
+	public List<EventDelegate> onPress { get; } = new List<EventDelegate>();
 
-	public List<EventDelegate> onPress
-	{
-		get { return press ?? (press = new List<EventDelegate>()); }
-	}
-
-	public List<EventDelegate> onRelease
-	{
-		get { return release ?? (release = new List<EventDelegate>()); }
-	}
+	public List<EventDelegate> onRelease { get; } = new List<EventDelegate>();
 }
 
 public class UIButton : MonoBehaviour
 {
-	List<EventDelegate> click;
-
-	public List<EventDelegate> onClick
-	{
-		get { return click ?? (click = new List<EventDelegate>()); }
-	}
+	public List<EventDelegate> onClick { get; } = new List<EventDelegate>();
 }
 
 public class UIPlaySound : MonoBehaviour

@@ -13,15 +13,11 @@ public class UITweener : MonoBehaviour
 	public float duration = 1f;
 	public AnimationCurve animationCurve;
 
-	List<EventDelegate> finished;
 	float tweenFactor;
 	float direction = 1f;
 	float waited;
 
-	public List<EventDelegate> onFinished
-	{
-		get { return finished ?? (finished = new List<EventDelegate>()); }
-	}
+	public List<EventDelegate> onFinished { get; } = new List<EventDelegate>();
 
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{

@@ -62,19 +62,14 @@ namespace UnityEngine
         public bool loop;
         public float volume = 1f;
 
-        public void Play()
-        {
-            if (gameObject.activeInHierarchy && enabled) EngineHost.ReportSound(clip, volume);
-        }
+        public void Play() { EngineHost.PlaySound(clip, volume, this); }
 
         public void Stop() { }
     }
 
     public class Animator : Behaviour
     {
-        internal string state;
-
-        public void Play(string stateName) { state = stateName; }
+        public void Play(string stateName) { }
     }
 
     public class BoxCollider : Component

@@ -124,14 +124,12 @@ namespace UnityEngine
             Input.pendingUp = true;
         }
 
-        public static void SetAxis(string name, float value) { Input.axes[name] = value; }
-
-        // NGUI's UIPlaySound reports here; the sound plays only from an active, enabled source.
+        // NGUI's UIPlaySound and AudioSource report here; the sound plays only from an active, enabled source.
         public static void PlaySound(AudioClip clip, float volume, Component source)
         {
             if (!source || !source.gameObject.activeInHierarchy) return;
             if (source is Behaviour b && !b.enabled) return;
-            ReportSound(clip, volume);
+            if (clip) SoundPlayed?.Invoke(clip, volume);
         }
 
         // The 2D physics event: OnTriggerEnter2D on the trigger object's scripts.
@@ -140,11 +138,6 @@ namespace UnityEngine
             if (!trigger.activeInHierarchy) return;
             foreach (Component c in trigger.components.ToArray())
                 if (c is MonoBehaviour b && b.awoken) Call(b, "OnTriggerEnter2D", other);
-        }
-
-        internal static void ReportSound(AudioClip clip, float volume)
-        {
-            if (clip) SoundPlayed?.Invoke(clip, volume);
         }
 
         internal static void OpenUrl(string url) { UrlOpened?.Invoke(url); }
@@ -281,11 +274,8 @@ namespace UnityEngine
 
         static MethodInfo MagicMethod(Type type, string name, int argCount)
         {
-            if (magic.TryGetValue((type, name), out MethodInfo found)) return found;
-            for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name && m.GetParameters().Length == argCount) { found = m; break; }
-            magic[(type, name)] = found;
+            if (!magic.TryGetValue((type, name), out MethodInfo found))
+                magic[(type, name)] = found = Scheduler.FindMethod(type, name, argCount);
             return found;
         }
     }

@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         internal static HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         internal static Vector3 pointer;
         internal static bool held, pendingDown, pendingUp;
         static bool down, up;
@@ -50,7 +49,6 @@ namespace UnityEngine
         {
             pendingKeys.Clear();
             keysDown.Clear();
-            axes.Clear();
             pointer = Vector3.zero;
             held = pendingDown = pendingUp = down = up = false;
         }
@@ -75,7 +73,8 @@ namespace UnityEngine
             return new Touch(new Vector2(pointer.x, pointer.y));
         }
 
-        public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
+        // The host sends no axis input.
+        public static float GetAxis(string axisName) { return 0f; }
 
         // Unity's key names: "a".."z", "0".."9", "up", "down", "left", "right", "escape", "f1".. and so on.
         static KeyCode KeyByName(string name)
@@ -141,8 +140,7 @@ namespace UnityEngine
             get
             {
                 if (mainCamera) return mainCamera;
-                GameObject go = EngineHost.objects.FirstOrDefault(o => o.name == "Main Camera" && o.transform.parent == null)
-                    ?? new GameObject("Main Camera", true, false);
+                GameObject go = World.Root("Main Camera");
                 mainCamera = go.GetComponent<Camera>() ?? go.AddComponent<Camera>();
                 return mainCamera;
             }

@@ -123,17 +123,10 @@ namespace UnityEngine
         }
     }
 
+    // Only handed to GUI, which draws nothing.
     public struct Rect
     {
-        internal float x, y, width, height;
-
-        public Rect(float x, float y, float w, float h)
-        {
-            this.x = x;
-            this.y = y;
-            width = w;
-            height = h;
-        }
+        public Rect(float x, float y, float w, float h) { }
     }
 
     public static class Mathf

@@ -104,12 +104,12 @@ namespace UnityEngine
             }
         }
 
-        // A parameterless method of any access level, looked up from the most-derived type down.
-        internal static MethodInfo FindMethod(Type t, string name)
+        // A method of any access level taking argCount parameters, looked up from the most-derived type down.
+        internal static MethodInfo FindMethod(Type t, string name, int argCount = 0)
         {
             for (; t != null; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name && m.GetParameters().Length == 0) return m;
+                    if (m.Name == name && m.GetParameters().Length == argCount) return m;
             return null;
         }
     }

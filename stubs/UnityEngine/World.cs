@@ -68,7 +68,7 @@ namespace UnityEngine
         {
             if (t == typeof(string)) return "";
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+            if (IsList(t)) return Activator.CreateInstance(t);
             if (t == typeof(GameObject)) return owner.Find(fieldName).gameObject;
             if (typeof(Component).IsAssignableFrom(t)) return owner.Find(fieldName).gameObject.GetComponent(t);
             return t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) ? New(t) : null;
@@ -99,11 +99,13 @@ namespace UnityEngine
         static bool Serializable(Type t)
         {
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+            if (IsList(t)) return Serializable(t.GetGenericArguments()[0]);
             if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             return t.IsClass && !t.IsGenericType && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t)
                 && t.IsDefined(typeof(SerializableAttribute), false);
         }
+
+        internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
         // Transform.Find: walks a '/' path; with create, missing objects are made blank (active) along it.
         internal static Transform Find(Transform from, string path, bool create)
@@ -138,10 +140,13 @@ namespace UnityEngine
             if (slash < 0)
                 return EngineHost.objects.FirstOrDefault(o => o.name == trimmed && o.activeInHierarchy)
                     ?? new GameObject(trimmed, true, false);
-            string rootName = trimmed.Substring(0, slash);
-            GameObject root = EngineHost.objects.FirstOrDefault(o => o.name == rootName && o.transform.parent == null)
-                ?? new GameObject(rootName, true, false);
-            return Find(root.transform, trimmed.Substring(slash + 1), true).gameObject;
+            return Find(Root(trimmed.Substring(0, slash)).transform, trimmed.Substring(slash + 1), true).gameObject;
+        }
+
+        // The root object of that name, made blank when there is none.
+        internal static GameObject Root(string name)
+        {
+            return EngineHost.objects.FirstOrDefault(o => o.name == name && o.transform.parent == null) ?? new GameObject(name, true, false);
         }
 
         // GetComponents / GetComponent(s)InChildren: search only; children variants skip inactive objects, as Unity does.
@@ -162,7 +167,7 @@ namespace UnityEngine
                 if (firstOnly) return;
             }
             if (!children) return;
-            foreach (Transform child in go.transform.children.ToArray())
+            foreach (Transform child in go.transform.children)
             {
                 if (firstOnly && found.Count > 0) return;
                 Collect(child.gameObject, true, firstOnly, found);
@@ -240,10 +245,9 @@ namespace UnityEngine
                 for (int i = 0; i < a.Length; i++) arr.SetValue(Remap(a.GetValue(i), map), i);
                 return arr;
             }
-            Type t = value?.GetType();
-            if (t != null && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (value != null && IsList(value.GetType()))
             {
-                IList list = (IList)Activator.CreateInstance(t);
+                IList list = (IList)Activator.CreateInstance(value.GetType());
                 foreach (object item in (IList)value) list.Add(Remap(item, map));
                 return list;
             }
