@@ -127,13 +127,13 @@ public class CorutineInstance : MonoBehaviour
         busy = true;
         yield return www;
         busy = false;
+        if (UI_Common.Inst != null)
+            UI_Common.Inst.ShowLoadingFlower(false);
         if (www.error != null)
         {
             Debug.LogWarning(path + " request failed: " + www.error);
             yield break;
         }
-        if (UI_Common.Inst != null)
-            UI_Common.Inst.ShowLoadingFlower(false);
         if (callback != null)
             callback(www.text);
     }

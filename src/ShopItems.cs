@@ -144,6 +144,7 @@ public class ShopItems : MonoBehaviour
         }
         // Re-running Init refreshes the owned count, the lock state and the ad progress text.
         Init(eData);
+        UI_Shops.Inst.UpdateMoney();
         GameMain.Inst.Save();
     }
 
@@ -156,6 +157,7 @@ public class ShopItems : MonoBehaviour
         ItemManager.AddItem(iu);
         UI_Common.Inst.ShowGetItemHint(new System.Collections.Generic.List<ItemUnit>() { iu });
         Init(eData);
+        UI_Shops.Inst.UpdateMoney();
         SoundManager.Inst.PlaySound(@"money2");
         GameMain.Inst.Save();
     }

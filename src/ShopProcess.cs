@@ -198,7 +198,7 @@ public class ShopProcess : MonoBehaviour
         if (hSave.Cur_Coin > 0)
         {
 			GameMain.Inst.CheckRateStates();
-            GameMain.Inst.AddMoney((int)(hSave.Cur_Coin*GameMain.Inst.MoneyRate), true);
+            GameMain.Inst.AddMoney((int)(hSave.Cur_Coin*GameMain.Inst.MoneyRate), false);
             const ushort money_coin = 2602;
             ItemUnit itemUnit = ItemManager.CreateItem(money_coin, (ushort)(hSave.Cur_Coin * GameMain.Inst.MoneyRate));
             UI_Common.Inst.ShowGetItemHint(new List<ItemUnit>() { itemUnit });

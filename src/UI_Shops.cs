@@ -225,7 +225,7 @@ public class UI_Shops : MonoBehaviour
         {
             GameMain.Inst.CheckRateStates();
             int total = (int)(CurHs.Cur_Coin * GameMain.Inst.MoneyRate);
-            GameMain.Inst.AddMoney(total);
+            GameMain.Inst.AddMoney(total, false);
             UI_Common.Inst.ShowFloatHint(DataTableManager.GetTableString(2019) + " " + total.ToString("N0"));
             CurHs.ResetTime();
             UpdateRentPanel();

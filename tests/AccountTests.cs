@@ -60,4 +60,16 @@ public class AccountTests
             Assert.False(TestGame.Active(Panel));
         }
     }
+
+    [Fact]
+    public void TransferTriedWithNoServerTakesTheLoadingFlowerDown()
+    {
+        Player p = TestGame.Boot();
+        p.Do("click \"" + TestGame.Login + "\" ShowInheritPanel \"" + TestGame.Login + "/CreateUser\"");
+        p.Do("type \"" + Panel + "/InputUID\" 0000000001");
+        p.Do("type \"" + Panel + "/InputPwd\" 123456");
+        p.Do("click \"" + TestGame.Login + "\" GoInherit");
+        Assert.True(TestGame.Active(TestGame.Common + "/LoadingFlower"));
+        SocialTests.Until(p, () => !TestGame.Active(TestGame.Common + "/LoadingFlower"));
+    }
 }

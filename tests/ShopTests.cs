@@ -41,16 +41,18 @@ public class ShopTests
         GameMain.Inst.GetHouseSaveData(2002).Ticks = System.DateTime.Now.AddMinutes(-10.5).Ticks;
         p.Step(1.1f);
         Assert.Equal("5/35", TestGame.Label(Shops + "/Panel/Rent/CoinText"));
+        Give(2501, 1);
         p.Do("click \"" + Shops + "\" GetRent");
+        Assert.Equal(S(2019) + " 10", FloatHint());
         TestGame.ReadDialogue(p);
-        Assert.Equal(975, GameMain.saveData.Money);
+        Assert.Equal(980, GameMain.saveData.Money);
         Assert.Equal("0/35", TestGame.Label(Shops + "/Panel/Rent/CoinText"));
         p.Do("click \"" + Shops + "\" ClickUpgrade");
         Assert.StartsWith(S(2027).Replace("%v", "200 z "), Confirm());
         Yes(p);
         Assert.Equal(2, GameMain.Inst.GetNpcLv(202).v1);
         Assert.Equal(2, GameMain.Inst.GetHouseSaveData(2002).Home_Lv);
-        Assert.Equal(775, GameMain.saveData.Money);
+        Assert.Equal(780, GameMain.saveData.Money);
         GameMain.Inst.GetNpcLv(202).v1 = 10;
         p.Do("click \"" + Shops + "\" ClickUpgrade");
         Assert.Equal(S(2115), Hint());
@@ -92,6 +94,7 @@ public class ShopTests
         Assert.StartsWith(DataTableManager.GetItemData(3002).GetName(), Confirm());
         Yes(p);
         Assert.Equal(500, GameMain.saveData.Money);
+        Assert.Equal("500 z", TestGame.Label(Shops + "/Panel/Money"));
         Assert.Equal(1, ItemManager.GetItemTotaly(3002));
         Assert.True(UI_Shops.Inst._Items[0]._Lock.activeSelf);
         BuyRow(p, 0);
