@@ -14,24 +14,28 @@ namespace GameServer
 {
     public static class Program
     {
-        // dotnet run --project stubs/GameServer -- --port N [--data DIR]
+        // dotnet run --project stubs/GameServer -- --port N [--data DIR] [--build N] [--store URL]
         public static int Main(string[] args)
         {
-            int port = 0;
-            string dataDir = Path.Combine("src", "Resources", "json");
+            int port = 0, build = 0;
+            string dataDir = Path.Combine("src", "Resources", "json"), store = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--port")
                     port = int.Parse(args[i + 1]);
                 else if (args[i] == "--data")
                     dataDir = args[i + 1];
+                else if (args[i] == "--build")
+                    build = int.Parse(args[i + 1]);
+                else if (args[i] == "--store")
+                    store = args[i + 1];
             }
             if (port <= 0)
             {
-                Console.WriteLine("usage: GameServer --port N [--data DIR]");
+                Console.WriteLine("usage: GameServer --port N [--data DIR] [--build N] [--store URL]");
                 return 1;
             }
-            Server.Start(port, dataDir);
+            Server.Start(port, dataDir, build, store);
             Console.WriteLine("Game server stand-in on http://127.0.0.1:" + port + "/, tables from " + Path.GetFullPath(dataDir));
             Thread.Sleep(Timeout.Infinite);
             return 0;
@@ -54,20 +58,24 @@ namespace GameServer
         }
 
         readonly HttpListener listener = new HttpListener();
-        readonly string dataDir;
+        readonly string dataDir, store;
+        readonly int build;
         readonly Dictionary<int, Account> accounts = new Dictionary<int, Account>();
         readonly List<string> messages = new List<string>();
         readonly Random random = new Random();
 
-        Server(int port, string dataDir)
+        Server(int port, string dataDir, int build, string store)
         {
             this.dataDir = dataDir;
+            this.build = build;
+            this.store = store;
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
 
-        public static Server Start(int port, string dataDir)
+        // build: the newest Android build reported (0: none); store: the store link for every language.
+        public static Server Start(int port, string dataDir, int build = 0, string store = null)
         {
-            Server server = new Server(port, dataDir);
+            Server server = new Server(port, dataDir, build, store);
             server.listener.Start();
             Thread thread = new Thread(server.Listen);
             thread.IsBackground = true;
@@ -171,7 +179,9 @@ namespace GameServer
                 DateTime written = File.GetLastWriteTimeUtc(Path.Combine(dataDir, table + ".bytes"));
                 datas.Add(new JsonObject { ["FileName"] = table, ["VersionNum"] = (int)new DateTimeOffset(written).ToUnixTimeSeconds() });
             }
-            return new JsonObject { ["UseServerData"] = true, ["Datas"] = datas }.ToJsonString();
+            JsonObject info = new JsonObject { ["UseServerData"] = true, ["Datas"] = datas, ["Android_Build_Version"] = build };
+            foreach (string zone in new[] { "", "_Jp", "_En", "_Cn", "_Kn" }) info["Android_Url" + zone] = store;
+            return info.ToJsonString();
         }
 
         static JsonObject ReadSave(HttpListenerRequest request)
