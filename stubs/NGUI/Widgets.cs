@@ -1,4 +1,5 @@
 // Stand-in for NGUI's widgets: labels, sprites, textures, progress bars and inputs keep their state in fields.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -26,6 +27,7 @@ public class UITexture : UIWidget
 public class UIProgressBar : MonoBehaviour
 {
 	public float value;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 }
 
 public class UISlider : UIProgressBar

@@ -91,7 +91,8 @@ namespace UnityEngine
                 b.started = true;
                 Call(b, "Start");
             }
-            RunAll("FixedUpdate");
+            // FixedUpdate as often as whole fixed steps fit into the game time (none or several a frame).
+            while (Time.TakeFixedStep()) RunAll("FixedUpdate");
             RunAll("Update");
             Scheduler.Resume(false);
             Scheduler.RunDueInvokes();
@@ -109,14 +110,20 @@ namespace UnityEngine
 
         public static void KeyDown(KeyCode key) { Input.pendingKeys.Add(key); }
 
-        public static void PointerDown(Vector3 screenPos)
+        // button: 0 the left button (and touch 0), 1 the right button.
+        public static void PointerDown(Vector3 screenPos, int button = 0)
         {
             Input.pointer = screenPos;
+            Input.button = button;
             Input.held = true;
             Input.pendingDown = true;
         }
 
-        public static void PointerMove(Vector3 screenPos) { Input.pointer = screenPos; }
+        public static void PointerMove(Vector3 screenPos)
+        {
+            Input.pendingMove += screenPos - Input.pointer;
+            Input.pointer = screenPos;
+        }
 
         public static void PointerUp()
         {

@@ -31,9 +31,11 @@ namespace UnityEngine
     {
         internal static HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        internal static Vector3 pointer;
+        internal static Vector3 pointer, pendingMove;
+        internal static int button;
         internal static bool held, pendingDown, pendingUp;
         static bool down, up;
+        static Vector3 moved;
 
         // Edges the host reported since the last frame hold for this frame only.
         internal static void BeginFrame()
@@ -43,13 +45,16 @@ namespace UnityEngine
             down = pendingDown;
             up = pendingUp;
             pendingDown = pendingUp = false;
+            moved = pendingMove;
+            pendingMove = Vector3.zero;
         }
 
         internal static void Reset()
         {
             pendingKeys.Clear();
             keysDown.Clear();
-            pointer = Vector3.zero;
+            pointer = pendingMove = moved = Vector3.zero;
+            button = 0;
             held = pendingDown = pendingUp = down = up = false;
         }
 
@@ -57,15 +62,15 @@ namespace UnityEngine
 
         public static bool GetKeyDown(string name) { return keysDown.Contains(KeyByName(name)); }
 
-        public static bool GetMouseButton(int b) { return b == 0 && held; }
+        public static bool GetMouseButton(int b) { return b == button && held; }
 
-        public static bool GetMouseButtonDown(int b) { return b == 0 && down; }
+        public static bool GetMouseButtonDown(int b) { return b == button && down; }
 
-        public static bool GetMouseButtonUp(int b) { return b == 0 && up; }
+        public static bool GetMouseButtonUp(int b) { return b == button && up; }
 
         public static Vector3 mousePosition { get { return pointer; } }
 
-        public static int touchCount { get { return held ? 1 : 0; } }
+        public static int touchCount { get { return held && button == 0 ? 1 : 0; } }
 
         public static Touch GetTouch(int i)
         {
@@ -73,8 +78,13 @@ namespace UnityEngine
             return new Touch(new Vector2(pointer.x, pointer.y));
         }
 
-        // The host sends no axis input.
-        public static float GetAxis(string axisName) { return 0f; }
+        // "Mouse X"/"Mouse Y": the pointer's move this frame at the input manager's default sensitivity 0.1; no other axis has input.
+        public static float GetAxis(string axisName)
+        {
+            if (axisName == "Mouse X") return moved.x * 0.1f;
+            if (axisName == "Mouse Y") return moved.y * 0.1f;
+            return 0f;
+        }
 
         // Unity's key names: "a".."z", "0".."9", "up", "down", "left", "right", "escape", "f1".. and so on.
         static KeyCode KeyByName(string name)
@@ -109,6 +119,16 @@ namespace UnityEngine
 
         public static float fixedDeltaTime { get { return 0.02f; } }
 
+        static int fixedSteps;
+
+        // One fixed step when the next one is due by the game time (a millisecond's float rounding forgiven).
+        internal static bool TakeFixedStep()
+        {
+            if ((fixedSteps + 1) * fixedDeltaTime > time + 0.001f) return false;
+            fixedSteps++;
+            return true;
+        }
+
         internal static void Advance(float dt)
         {
             deltaTime = dt;
@@ -116,7 +136,7 @@ namespace UnityEngine
             frameCount++;
         }
 
-        internal static void Reset() { deltaTime = time = 0f; frameCount = 0; }
+        internal static void Reset() { deltaTime = time = 0f; frameCount = fixedSteps = 0; }
     }
 
     public static class Screen
