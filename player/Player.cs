@@ -30,6 +30,9 @@ public class Player
         "GameMain.GameMain.BuildVersion = 1\n" +
         "GameMain: GameMain\n";
 
+    // The ground a viewer spawns its effects on when a tap's ray hits it: the whole screen.
+    const string ViewerGround = "Plane @360,640,0: BoxCollider\nPlane.BoxCollider.size = 720,1280,0\n";
+
     public const float FrameTime = 1f / 30f;
 
     readonly bool realTime;
@@ -43,7 +46,7 @@ public class Player
         Directory.CreateDirectory(dataDir);
         EngineHost.PersistentDataPath = Path.GetFullPath(dataDir);
         CorutineInstance.Inst.Server = server ?? string.Empty;
-        EngineHost.LoadScene(scene == "GameMain" ? GameScene : scene + ": " + scene + "\n");
+        EngineHost.LoadScene(scene == "GameMain" ? GameScene : scene + ": " + scene + "\n" + ViewerGround);
     }
 
     public static int Main(string[] args)
@@ -55,6 +58,9 @@ public class Player
             else if (args[i] == "--data") data = args[i + 1];
             else if (args[i] == "--scene") scene = args[i + 1];
         }
+        EngineHost.SystemLanguage = Language(CultureInfo.CurrentUICulture);
+        EngineHost.SoundPlayed += (clip, volume) => Console.WriteLine("sound " + clip.name + " volume " + volume.ToString(CultureInfo.InvariantCulture));
+        EngineHost.UrlOpened += url => Console.WriteLine("open " + url);
         Player player = new Player(server, data, scene, realTime: true);
         BlockingCollection<string> lines = new BlockingCollection<string>();
         new Thread(() =>
@@ -75,6 +81,23 @@ public class Player
         }
         EngineHost.Quit();
         return 0;
+    }
+
+    /// <summary>The device language, as a phone reports the language it is set to (LANG here).</summary>
+    static SystemLanguage Language(CultureInfo culture)
+    {
+        for (; culture.Name != string.Empty; culture = culture.Parent)
+        {
+            switch (culture.Name)
+            {
+                case "ja": return SystemLanguage.Japanese;
+                case "ko": return SystemLanguage.Korean;
+                case "zh-Hans": return SystemLanguage.ChineseSimplified;
+                case "zh-Hant": return SystemLanguage.ChineseTraditional;
+                case "en": return SystemLanguage.English;
+            }
+        }
+        return SystemLanguage.Unknown;
     }
 
     /// <summary>Runs frames for the given seconds: in real time for the console, else at once.</summary>
@@ -104,11 +127,18 @@ public class Player
         {
             case "click":
                 GameObject go = Find(a[1]);
-                if (a.Count == 2) UICamera.Tap(go);
-                else Call(go, a[2], a.Count > 3 ? Find(a[3]) : null);
+                // A handler that throws is logged and the game goes on, as a frame's callbacks do.
+                try
+                {
+                    if (a.Count == 2) UICamera.Tap(go);
+                    else Call(go, a[2], a.Count > 3 ? Find(a[3]) : null);
+                }
+                catch (Exception e) { UnityEngine.Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e); }
                 break;
             case "press":
                 Vector3 pos;
+                int button = a[a.Count - 1] == "right" ? 1 : 0;
+                if (button == 1) a.RemoveAt(a.Count - 1);
                 if (a.Count == 3 && float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.x))
                 {
                     pos = new Vector3(pos.x, Num(a[2]), 0);
@@ -119,7 +149,8 @@ public class Player
                     pressed = Find(a[1]);
                     pos = pressed.transform.position;
                 }
-                EngineHost.PointerDown(pos);
+                EngineHost.PointerDown(pos, button);
+                if (button == 1) pressed = null;
                 if (pressed != null) UICamera.Press(pressed);
                 break;
             case "move":
@@ -129,6 +160,11 @@ public class Player
                 EngineHost.PointerUp();
                 if (pressed != null) UICamera.Release(pressed);
                 pressed = null;
+                break;
+            case "slide":
+                UISlider slider = Find(a[1]).GetComponent<UISlider>();
+                slider.value = Num(a[2]);
+                EventDelegate.Execute(slider.onChange);
                 break;
             case "type":
                 Find(a[1]).GetComponent<UIInput>().value = a.Count > 2 ? a[2] : string.Empty;
@@ -184,16 +220,22 @@ public class Player
     {
         if (!t.gameObject.activeSelf) return;
         sb.Append(' ', depth * 2).Append(t.name);
+        Vector3 e = t.localEulerAngles;
+        if (!e.Equals(Vector3.zero)) sb.Append(FormattableString.Invariant($" [rotation {e.x:0.#} {e.y:0.#} {e.z:0.#}]"));
         foreach (Component c in t.GetComponents<Component>())
         {
             if (c is UILabel) sb.Append(" [label \"").Append(((UILabel)c).text).Append("\"]");
             else if (c is UISprite) sb.Append(" [sprite ").Append(((UISprite)c).spriteName).Append(']');
+            if (c is UIWidget w && (w is UILabel || w is UISprite) && !w.color.Equals(Color.white))
+                sb.Append(" [color ").Append(Hex(w.color.r)).Append(Hex(w.color.g)).Append(Hex(w.color.b)).Append(Hex(w.color.a)).Append(']');
             else if (c is UISlider) sb.Append(" [slider ").Append(((UISlider)c).value.ToString(CultureInfo.InvariantCulture)).Append(']');
             else if (c is UIInput) sb.Append(" [input \"").Append(((UIInput)c).value).Append("\"]");
         }
         sb.Append('\n');
         for (int i = 0; i < t.childCount; i++) Write(t.GetChild(i), depth + 1, sb);
     }
+
+    static string Hex(float channel) { return ((int)Math.Round(Math.Clamp(channel, 0f, 1f) * 255)).ToString("X2"); }
 
     static List<string> Split(string line)
     {
