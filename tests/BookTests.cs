@@ -76,6 +76,8 @@ public class BookTests
         Assert.Equal(Color.white, got._Pic.color);
         Assert.True(got._New.activeSelf);
         Assert.All(cells.Where(c => c != got), c => { Assert.Equal(Color.black, c._Pic.color); Assert.False(c._New.activeSelf); });
+        Assert.Contains("[color 000000FF]", Player.Show(Book + "/Scroll View/Grid/" + other.name));
+        Assert.DoesNotContain("[color", Player.Show(Book + "/Scroll View/Grid/" + got.name));
         int money = GameMain.saveData.Money;
         Tap(p, got);
         Tap(p, got);

@@ -43,9 +43,9 @@ public class ComponentTests
 
             Menu(p, 4);
             Assert.Equal("s_101@0.5", heard.Last());
-            GameObject.Find("UI Root/UI_Settings/Panel/Sound/Sound").GetComponent<UISlider>().value = 0.25f;
+            p.Do("slide \"UI Root/UI_Settings/Panel/Sound/Sound\" 0.25");
             p.Do("click \"UI Root/UI_Settings\" OnSoundChange \"UI Root/UI_Settings/Panel/Sound/Sound\"");
-            GameObject.Find("UI Root/UI_Settings/Panel/Sound/Bgm").GetComponent<UISlider>().value = 0.75f;
+            p.Do("slide \"UI Root/UI_Settings/Panel/Sound/Bgm\" 0.75");
             p.Do("click \"UI Root/UI_Settings\" OnBgmChange \"UI Root/UI_Settings/Panel/Sound/Bgm\"");
             p.Do("click \"UI Root/UI_Settings\" Close");
             Menu(p, 2);
@@ -75,7 +75,7 @@ public class ComponentTests
         XGUIAbstract.timePassed = 0;
         Frames(0.2f);
         Assert.Equal(60, Application.targetFrameRate);
-        Assert.Equal(0.12f, XGUIAbstract.timePassed, 3);
+        Assert.Equal(0.2f, XGUIAbstract.timePassed, 3);
         Debug.Log("hello");
         Debug.LogWarning("careful");
         Assert.Equal("\n[FFFFFF]hello\n[FFFF00]careful", console.logText.text);
@@ -86,9 +86,13 @@ public class ComponentTests
         Assert.Equal("\n[FFFFFF]hello\n[FFFF00]careful\n[FF0000]broken", console.logText.text);
         console.LogClear();
         Assert.Equal("", console.logText.text);
-        Frames(5f);
+        Frames(6.1f);
         Assert.InRange(XGUIAbstract.timePassed, 0f, 2.99f);
+        Assert.InRange(FpsReadout.Value, 29f, 31f);
     }
+
+    // The readout SimpleFPSCal draws, sampled over its 3 s of fixed steps.
+    class FpsReadout : XGUIAbstract { public static float Value { get { return framesPerSecond; } } }
 
     [Fact]
     public void CountSliderRepeatRunLabelAndShadeAnimateOverFrames()
@@ -193,7 +197,6 @@ public class ComponentTests
     {
         const string List = "UI Root/PopupList", Item = List + "/Scroll View/Grid/0";
         Player p = new Player(null, TestGame.NewDataDir(), "ParticleViewr");
-        EngineHost.LoadScene("Plane: BoxCollider\n");
         Assert.Equal("Effect_01", TestGame.Label(Item + "/Label"));
         Assert.Equal("<< Effect_01 >>", TestGame.Label("UI Root/name"));
         p.Do("click \"" + List + "\"");
@@ -203,9 +206,15 @@ public class ComponentTests
         p.Do("press 0 0");
         p.Do("release");
         Assert.True(Spawned("Effect_01"));
+        p.Do("key DownArrow");
+        Assert.Equal("<< Effect_02 >>", TestGame.Label("UI Root/name"));
+        p.Do("press 300 500 right");
+        p.Do("move 400 500");
+        p.Do("release");
+        Assert.Equal(20f, GameObject.Find("ParticleViewr/Cam").transform.localEulerAngles.y, 3);
+        Assert.False(Spawned("Effect_02"));
 
         p = new Player(null, TestGame.NewDataDir(), "TestMain");
-        EngineHost.LoadScene("Plane: BoxCollider\n");
         p.Step(0.1f);
         Assert.Equal("<< Bullet_01 >>", TestGame.Label("UI Root/name"));
         p.Do("click TestMain ClassListItemClick \"UI Root/ClassList/Scroll View/Grid/2\"");

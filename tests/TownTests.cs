@@ -93,12 +93,11 @@ public class TownTests
     [Fact]
     public void NewerServerBuildShowsTheUpdateNoticeThatOpensTheStore()
     {
-        Player p = TestGame.Town();
+        using GameServer.Server server = TestGame.StartServer(out string url, 2, "https://store.example/claw");
+        Player p = SocialTests.ServerTown(url);
         string opened = null;
         Action<string> onUrl = u => opened = u;
         EngineHost.UrlOpened += onUrl;
-        GameMain.Inst.updateInfo.Android_Build_Version = GameMain.Inst.BuildVersion + 1;
-        GameMain.Inst.updateInfo.Android_Url_En = "https://store.example/claw";
         Menu(p, 2);
         Assert.True(TestGame.Active(C + "/UpdateInfo"));
         Assert.Equal(S(2134), TestGame.Label(C + "/UpdateInfo/Version"));
