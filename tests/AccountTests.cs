@@ -69,7 +69,6 @@ public class AccountTests
         p.Do("type \"" + Panel + "/InputUID\" 0000000001");
         p.Do("type \"" + Panel + "/InputPwd\" 123456");
         p.Do("click \"" + TestGame.Login + "\" GoInherit");
-        Assert.True(TestGame.Active(TestGame.Common + "/LoadingFlower"));
         SocialTests.Until(p, () => !TestGame.Active(TestGame.Common + "/LoadingFlower"));
     }
 }

@@ -110,22 +110,25 @@ namespace GameServer
         {
             HttpListenerResponse response = context.Response;
             byte[] reply;
+            int status = 200;
             try
             {
                 reply = Handle(context.Request);
                 if (reply == null)
                 {
-                    response.StatusCode = 404;
+                    status = 404;
                     reply = Encoding.UTF8.GetBytes("Not Found");
                 }
             }
             catch (Exception e)
             {
-                response.StatusCode = 500;
+                status = 500;
                 reply = Encoding.UTF8.GetBytes(e.Message);
             }
+            // A listener closed meanwhile has disposed the response; that failure is dropped here.
             try
             {
+                response.StatusCode = status;
                 response.KeepAlive = false; // a kept connection the listener drops when idle can fail the game's next POST
                 response.ContentLength64 = reply.Length;
                 response.OutputStream.Write(reply, 0, reply.Length);
