@@ -226,10 +226,13 @@ public class Player
         {
             if (c is UILabel) sb.Append(" [label \"").Append(((UILabel)c).text).Append("\"]");
             else if (c is UISprite) sb.Append(" [sprite ").Append(((UISprite)c).spriteName).Append(']');
-            if (c is UIWidget w && (w is UILabel || w is UISprite) && !w.color.Equals(Color.white))
-                sb.Append(" [color ").Append(Hex(w.color.r)).Append(Hex(w.color.g)).Append(Hex(w.color.b)).Append(Hex(w.color.a)).Append(']');
             else if (c is UISlider) sb.Append(" [slider ").Append(((UISlider)c).value.ToString(CultureInfo.InvariantCulture)).Append(']');
             else if (c is UIInput) sb.Append(" [input \"").Append(((UIInput)c).value).Append("\"]");
+            if ((c is UILabel || c is UISprite) && !((UIWidget)c).color.Equals(Color.white))
+            {
+                Color col = ((UIWidget)c).color;
+                sb.Append(" [color ").Append(Hex(col.r)).Append(Hex(col.g)).Append(Hex(col.b)).Append(Hex(col.a)).Append(']');
+            }
         }
         sb.Append('\n');
         for (int i = 0; i < t.childCount; i++) Write(t.GetChild(i), depth + 1, sb);
