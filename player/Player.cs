@@ -178,6 +178,10 @@ public class Player
             case "contact":
                 EngineHost.Trigger2D(Find(a[1]), Find(a[2]).GetComponent<Collider2D>());
                 break;
+            case "pause":
+            case "resume":
+                EngineHost.ApplicationPause(a[0] == "pause");
+                break;
             case "show":
                 Console.Write(Show(a.Count > 1 ? a[1] : "UI Root"));
                 break;

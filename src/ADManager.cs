@@ -26,7 +26,7 @@ public class ADManager : MonoBehaviour
     void Awake()
     {
         inst = this;
-        vungle = new VungleTest();
+        vungle = gameObject.AddComponent<VungleTest>();
         vungle.VungleSetup();
     }
 

@@ -37,7 +37,7 @@ public class DollInst : MonoBehaviour
         _collider = tmpObj.GetComponent<Collider2D>();
         _point = tmpObj.transform.GetChild(0);
         ///預設為12 玩家為13
-        trans.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder = 12;
+        tmpObj.GetComponent<SpriteRenderer>().sortingOrder = 12;
         Weight = (int)data.Weight;
     }
     public void SetPos(float x, float y, float rotZ)

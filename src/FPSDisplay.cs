@@ -22,6 +22,7 @@ public class FPSDisplay : MonoBehaviour
         if (UnUse)
         {
             Destroy(this);
+            return;
         }
 
         Application.RegisterLogCallback(HandleLog);

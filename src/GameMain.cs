@@ -170,7 +170,7 @@ public class GameMain : MonoBehaviour
 	public int GetStr()
 	{
 		int ewstr = 0;
-		if(GetEquipID(0)!=0)ewstr += ItemPack[GetEquipID(0)].Str;
+		if(ItemPack.ContainsKey(GetEquipID(0)))ewstr += ItemPack[GetEquipID(0)].Str;
 		if(GetEquipID(1)!=0)ewstr += ItemPack[GetEquipID(1)].Str;
 		if(GetEquipID(2)!=0)ewstr += ItemPack[GetEquipID(2)].Str;
 		if(GetEquipID(3)!=0)ewstr += ItemPack[GetEquipID(3)].Str;
@@ -181,7 +181,7 @@ public class GameMain : MonoBehaviour
 	public int GetLuk()
 	{
 		int ewluk = 0;
-		if(GetEquipID(0)!=0)ewluk += ItemPack[GetEquipID(0)].Luk;
+		if(ItemPack.ContainsKey(GetEquipID(0)))ewluk += ItemPack[GetEquipID(0)].Luk;
 		if(GetEquipID(1)!=0)ewluk += ItemPack[GetEquipID(1)].Luk;
 		if(GetEquipID(2)!=0)ewluk += ItemPack[GetEquipID(2)].Luk;
 		if(GetEquipID(3)!=0)ewluk += ItemPack[GetEquipID(3)].Luk;

@@ -112,9 +112,9 @@ public class GetCoinProcess : MonoBehaviour {
 	void AfterReward()
 	{
 		int ms=GetVideoMins();
-		// Moves the house's start time back 7200 minutes, so the Check inside AddMinutes counts
-		// that time as elapsed; coins still stop at GetCoinMax.
-		CurHs.AddMinutes(-7200);
+		// Moves the house's start time back by the video's minutes, so the Check inside AddMinutes
+		// counts that time as elapsed; coins still stop at GetCoinMax.
+		CurHs.AddMinutes(-ms);
 		UI_Common.Inst.ShowFloatHint(DataTableManager.GetTableString(2023));
 		Show(CurHs);
 		GameMain.saveData.Video_count++;

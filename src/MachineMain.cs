@@ -140,7 +140,7 @@ public class MachineMain : MonoBehaviour {
         int index = -1;
         for (int i = 0; i < lists.Count; i++) {
             sumT += lists[i].Rate1;
-            if (sumT >= randValue) {
+            if (sumT > randValue) {
                 index = i;
                 break;
             }
@@ -206,12 +206,11 @@ public class MachineMain : MonoBehaviour {
         }
 
         checkRateTimer += dd;
-        for (int i = 0; i < cacheDoll.Count; i++)
+        for (int i = cacheDoll.Count - 1; i >= 0; i--)
         {
             var doll = cacheDoll[i];
             if (checkRateTimer > 2f)
             {
-                checkRateTimer = 0;
                 if (CheckRate(doll.Weight))
                 {
                     if (!CheckLuk(Luk))
@@ -226,6 +225,8 @@ public class MachineMain : MonoBehaviour {
             }
            
         }
+        if (checkRateTimer > 2f)
+            checkRateTimer = 0;
 
     }
 
@@ -239,12 +240,11 @@ public class MachineMain : MonoBehaviour {
             MoveCrow(-dd);
 
             checkRateTimer += dd;
-            for (int i = 0; i < cacheDoll.Count; i++)
+            for (int i = cacheDoll.Count - 1; i >= 0; i--)
             {
                 var doll = cacheDoll[i];
                 if (checkRateTimer>1f)
                 {
-                    checkRateTimer = 0;
                     if (CheckRate(doll.Weight))
                     {
                         if (!CheckLuk(Luk))
@@ -258,6 +258,8 @@ public class MachineMain : MonoBehaviour {
                     }
                 }
             }
+            if (checkRateTimer > 1f)
+                checkRateTimer = 0;
 
         }
         else
@@ -371,11 +373,13 @@ public class MachineMain : MonoBehaviour {
     }
 
     public void LoadValues() {
-        var mclaw = GameMain.Inst.ItemPack[GameMain.Inst.GetEquipID(0)];
+        var equipID = GameMain.Inst.GetEquipID(0);
+        // Without an equipped claw in the bag the default claw's values apply, as in LoadEquipClaw.
+        var mclaw = (equipID == 0 || !GameMain.Inst.ItemPack.ContainsKey(equipID)) ? DataTableManager.GetItemData(3001) : GameMain.Inst.ItemPack[equipID].iData;
         Speed = mclaw.Spd / 100f;
         Str = GameMain.Inst.GetStr();
         Luk = GameMain.Inst.GetLuk();
-        Wet = (int)mclaw.iData.Weight;
+        Wet = (int)mclaw.Weight;
     }
 
     public void SetCatch(DollInst doll) {
@@ -454,7 +458,7 @@ public class MachineMain : MonoBehaviour {
             var getExp = UI_Stage.Inst.sDataList[0].Reward;
             var real_exp = Mathf.RoundToInt((getExp * (GameMain.Inst.ExpRate)));
             GameMain.saveData.ComputerLv(real_exp);
-            UI_Common.Inst.ShowCommonHint(DataTableManager.GetTableString(2031) + getExp, ReActive);
+            UI_Common.Inst.ShowCommonHint(DataTableManager.GetTableString(2031) + real_exp, ReActive);
             UI_Stage.Inst.UpdateStatus();
         }
 

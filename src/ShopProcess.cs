@@ -151,7 +151,7 @@ public class ShopProcess : MonoBehaviour
         for (int i = 0; i < lists.Count; i++)
         {
             allAmount += lists[i].ParmA;
-            if (allAmount >= rnd)
+            if (allAmount > rnd)
             {
                 index = i;
                 break;

@@ -85,7 +85,7 @@ public class StageSave {
         for (int i = 0; i < lists.Count; i++)
         {
             allAmount += lists[i].Rate1;
-            if (allAmount >= rnd)
+            if (allAmount > rnd)
             {
                 index = i;
                 break;

@@ -106,8 +106,8 @@ public class TestMain : MonoBehaviour
 						// yaw.
 						GameObject CurObj = Instantiate(AllParticle[PageIndex][ChooseIndex], hit.point, AllParticle[PageIndex][ChooseIndex].transform.rotation) as GameObject;
 						CurObj.SetActive(true);
-						// Tracked so the next step through the effects or a category switch
-						// removes it.
+						// Tracked so the next step through the effects, a pick from the list or a
+						// category switch removes it.
 						curFX.Add(CurObj);
 					}
 					else if (PageIndex == 2)
@@ -225,6 +225,7 @@ public class TestMain : MonoBehaviour
 		ChooseIndex = int.Parse(bt.name);
 		PopupList.transform.Find("Label").GetComponent<UILabel>().text = AllParticle[PageIndex][ChooseIndex].name;
 		CheckTitleName();
+		CheckConservationeffect();
 	}
 
 	/// <summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// VungleTest wraps the basic use of the Vungle Plugin.
-public class VungleTest {
+public class VungleTest : MonoBehaviour {
     #region 講過之後的API
     // Insert your Vungle IDs into each string in this section.
 

@@ -175,6 +175,42 @@ public class MachineTests
     }
 
     [Fact]
+    public void AClawMissingFromTheBagCatchesAsTheDefaultClaw()
+    {
+        Player p = TestGame.Town();
+        GameMain.Inst.SetEquipID(0, 99);
+        Enter(p);
+        Assert.NotNull(Grab(p));
+        Assert.Equal(1f, MachineMain.Inst.Speed);
+        Assert.Equal(1, MachineMain.Inst.Wet);
+    }
+
+    [Fact]
+    public void EveryHeldDollIsTestedForSlipping()
+    {
+        Player p = TestGame.Town();
+        Give(3002, 1); // a claw that holds two dolls
+        GameMain.Inst.SetEquipID(0, GameMain.Inst.ItemPack.Values.First(i => i.Id == 3002).Uid);
+        Enter(p);
+        Coin(p);
+        DollInst[] dolls = Dolls().OrderBy(d => d.transform.position.x).ToArray();
+        dolls[1].transform.position = dolls[0].transform.position;
+        Stick(p, (int)((dolls[0].transform.position.x + 1f) / 0.03f) + 1);
+        p.Do("click \"" + ST + "\" Catch \"" + ST + "/Status/Catch\"");
+        Thread.Sleep(600);
+        p.Step(2);
+        DollInst[] held = MachineMain.Inst._MainCrow.GetComponentsInChildren<DollInst>();
+        Assert.Equal(2, held.Length);
+        held[0].Weight = 0; // the first held doll never slips
+        MachineMain.Inst.Str = 0;
+        MachineMain.Inst.Luk = 0;
+        p.Step(8);
+        Assert.True(held[0].transform.position.x < -0.85f);
+        Assert.Equal(MachineMain.Inst._DollsPool, held[1].transform.parent);
+        Assert.True(held[1].transform.position.x > -0.5f); // dropped on the way, not at the hole
+    }
+
+    [Fact]
     public void HoleGivesCapsuleEffectsCountsRepeatsAndReportsANewStage()
     {
         Player p = TestGame.Town();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -107,5 +108,13 @@ public class StoreAdTests
 
         p.Do("click \"" + M + "\" CloseStagePanel \"" + M + "/StagePanel/Close\"");
         Assert.True(TestGame.Active(C + "/CommonUI/AdBanner"));
+
+        var logs = new List<string>();
+        Action<string, string, LogType> onLog = (m, s, t) => logs.Add(m);
+        EngineHost.Logged += onLog;
+        p.Do("pause");
+        p.Do("resume");
+        EngineHost.Logged -= onLog;
+        Assert.Equal(new[] { "Log: paused", "Log: resumed" }, logs.Where(m => m.StartsWith("Log: ")));
     }
 }

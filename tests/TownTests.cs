@@ -168,6 +168,7 @@ public class TownTests
     {
         Player p = TestGame.Town();
         HouseSave hs = HouseAged(2001, 0);
+        hs.Home_Lv = 4; // a cap of 40 coins, above the first video's 30 minutes
         int played = 0;
         Action<AudioClip, float> onSound = (c, v) => played++;
         EngineHost.SoundPlayed += onSound;
@@ -182,7 +183,7 @@ public class TownTests
         Assert.Equal(0, hs.Cur_Coin);
         p.Step(1.5f);
         Assert.True(SoundManager.Inst.gameObject.activeSelf);
-        Assert.Equal(hs.GetCoinMax(), hs.Cur_Coin);
+        Assert.Equal(30, hs.Cur_Coin); // one coin a minute
         Assert.Equal(1, GameMain.saveData.Video_count);
         Assert.Equal(S(2023), FloatHint());
         SoundManager.Inst.PlaySound("money2");

@@ -147,6 +147,13 @@ namespace UnityEngine
                 if (c is MonoBehaviour b && b.awoken) Call(b, "OnTriggerEnter2D", other);
         }
 
+        // The app going to the background (true) or coming back (false): OnApplicationPause on the live scripts.
+        public static void ApplicationPause(bool paused)
+        {
+            foreach (Behaviour b in behaviours.ToArray())
+                if (b.live) Call(b, "OnApplicationPause", paused);
+        }
+
         internal static void OpenUrl(string url) { UrlOpened?.Invoke(url); }
 
         internal static void Log(string message, string stackTrace, LogType type) { Logged?.Invoke(message, stackTrace, type); }
