@@ -29,8 +29,7 @@ public class DataTableManager
     private Dictionary<EnumDataTables, SortedDictionary<uint, DataIDInterFace>> tables = new Dictionary<EnumDataTables, SortedDictionary<uint, DataIDInterFace>>();
 
     /// <summary>
-    /// The decrypted text ends in NUL padding, which is trimmed before parsing. EnumDataTables.None
-    /// (an unknown file name) is ignored.
+    /// EnumDataTables.None (an unknown file name) is ignored.
     /// </summary>
     public void LoadIntoTable(EnumDataTables table, string text)
     {
@@ -39,7 +38,7 @@ public class DataTableManager
 
         Type rowType = EnumClassValue.GetClassType(table);
         SortedDictionary<uint, DataIDInterFace> dict = new SortedDictionary<uint, DataIDInterFace>();
-        foreach (object entry in (List<object>)Plain(JsonMapper.ToObject(text.TrimEnd('\0'))))
+        foreach (object entry in (List<object>)Plain(JsonMapper.ToObject(text)))
         {
             DataIDInterFace row = (DataIDInterFace)Util.toObject(Activator.CreateInstance(rowType), (Dictionary<string, object>)entry);
             dict[row.GetDictionaryKey()] = row;

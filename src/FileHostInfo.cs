@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 紀錄檔案下載條件
 /// </summary>
-public struct FileHostInfo {
+public struct FileDownloadCondition {
     /// <summary>
     /// 檔案下載的主機位置
     /// </summary>

@@ -137,20 +137,20 @@ public class FileDataLoader : MonoBehaviour
             // Suspends the coroutine until this file finishes downloading, so files are fetched
             // one at a time.
             yield return www;
-            DecryptedDataFromByte(DataList[i].FileName, www.bytes);
+            bool loaded = DecryptedDataFromByte(DataList[i].FileName, www.bytes);
             times++;
             _dw_Text.text = "Download Data...  " + times + "/" + DataList.Count;
             // Example: with 3 files, after the second one the fill is 1/3*2 ≈ 0.667.
             _dw_Progress.fillAmount = 1f / DataList.Count * times;
             print("Download Data...  " + times + "/" + DataList.Count);
-            // Records the new version right away; GameMain.Inst.Save after the loop persists all
-            // of them together.
-            GameMain.Inst.UpdateDataInfo(DataList[i]);
+            // A table that loaded records its new version right away; GameMain.Inst.Save after the
+            // loop persists all of them together. A failed one is tried again on the next run.
+            if (loaded) GameMain.Inst.UpdateDataInfo(DataList[i]);
             string fileName = Application.persistentDataPath + "/" + DataList[i].FileName + ".bytes";  //存檔
             // The file name comes from the server, so the cache file is written only if the path
             // resolves inside persistentDataPath; otherwise the table is loaded for this session
-            // only.
-            if (IsInsideFolder(Application.persistentDataPath, fileName))
+            // only. Bytes that failed to load are not cached.
+            if (loaded && IsInsideFolder(Application.persistentDataPath, fileName))
             {
                 if (File.Exists(fileName)) File.Delete(fileName);
                 File.WriteAllBytes(fileName, www.bytes);
@@ -208,9 +208,9 @@ public class FileDataLoader : MonoBehaviour
     }
     /// <summary>
     /// Same flow as DecryptedDataFromFile, but for downloaded bytes; a MemoryStream built from an
-    /// array is writable, so the check passes.
+    /// array is writable, so the check passes. False when the bytes failed to load.
     /// </summary>
-    private void DecryptedDataFromByte(string fileName, byte[] datas)
+    private bool DecryptedDataFromByte(string fileName, byte[] datas)
     {
         MonoBehaviour.print(fileName + " --[DES FromByte]");
         string _text = string.Empty;
@@ -225,11 +225,13 @@ public class FileDataLoader : MonoBehaviour
                     _text = Encoding.UTF8.GetString(b);
                 }
                 DataTableManager.Instance.LoadIntoTable(EnumClassValue.GetEnumDataTables(fileName), _text);
+                return true;
             }
             catch (Exception e)
             {
                 Debug.LogWarning(fileName + "<===解密失敗:" + e.ToString());
                 this.DecryptedDataFromResource(fileName);
+                return false;
             }      
         }
     }

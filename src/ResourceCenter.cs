@@ -62,6 +62,8 @@ public class ResourceCenter : MonoBehaviour
             // Kept across scene loads, so a running load coroutine continues through scene
             // changes.
             DontDestroyOnLoad(this.gameObject);
+            // Requests filed before the instance existed start loading now.
+            StartLoadResources();
         }
         else
         {
@@ -116,7 +118,7 @@ public class ResourceCenter : MonoBehaviour
     private static void StartLoadResources()
     {
         // Without an instance nothing starts. The request stays in resourceDelivers and is served
-        // once a loader coroutine runs.
+        // once InitialInstance creates the instance.
         if (instance == null)
         {
             return;
@@ -156,9 +158,10 @@ public class ResourceCenter : MonoBehaviour
 
 			if( deliver != null )
 			{
-				// Resources.Load returns null when nothing exists at the path, and the deliverer
-				// then notifies nobody. The entry is removed either way.
-				deliver.DeliverRecource( Resources.Load( deliver.ResourcePath ) );
+				// Loaded as the requested type, so a model's mesh is found rather than its root
+				// object. Resources.Load returns null when nothing exists at the path, and the
+				// deliverer then notifies nobody. The entry is removed either way.
+				deliver.DeliverRecource( Resources.Load( deliver.ResourcePath, deliver.ResourceType ) );
 				resourceDelivers.Remove(resourcePath);
 			}
 			// Loading one resource per frame spreads the cost over several frames.
@@ -355,6 +358,10 @@ public class ResourceDeliver
     /// 物件路徑
     /// </summary>
 	public string ResourcePath;
+    /// <summary>
+    /// The asset type the load asks for; Component deliverers load the GameObject.
+    /// </summary>
+    public System.Type ResourceType = typeof(Object);
 
     /// <summary>
     /// 接收端列表
@@ -463,6 +470,7 @@ public class ResourceDeliver<ResourcesType> : ResourceDeliver where ResourcesTyp
     public ResourceDeliver(Dictionary<string, ResourcesType> resourceBase)
     {
         ResourceBase = resourceBase;
+        ResourceType = typeof(ResourcesType);
     }
 
     /// <summary>

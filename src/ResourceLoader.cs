@@ -131,6 +131,13 @@ public class ResourceLoader
         CommonFunction.DebugMsg(string.Format("自 " + path + " 下載FTP伺服器清單", path));
         WWW com = new WWW(path);
         yield return com;
+        // A failed request leaves the list unloaded, so DownloadUpdateInfo can be called again.
+        if (!string.IsNullOrEmpty(com.error))
+        {
+            CommonFunction.DebugMsg("FTP伺服器清單下載失敗 : " + com.error);
+            com.Dispose();
+            yield break;
+        }
         string result = com.text;
         // The text is read before Dispose releases the request.
         com.Dispose();
@@ -148,9 +155,13 @@ public class ResourceLoader
         // 資料更新檢查
         // 處理data檔案更新
         DataList.Clear();
+        foreach (EnumDataTables ten in System.Enum.GetValues(typeof(EnumDataTables)))
+        {
+            if (ten != EnumDataTables.None) DataList.Add(CommonFunction.RetrieveEnum<EnumClassValue>(ten).FileName);
+        }
         IsUpdateInfoReady = false;
-        // With DataList just cleared, AddUpdateFiles sets IsUpdateInfoReady and enqueues only the
-        // tables whose names are in DataList.
+        // DataList now names every table, so AddUpdateFiles sets IsUpdateInfoReady and enqueues
+        // each of them.
         AddUpdateFiles(DataList);
     }
 
@@ -420,15 +431,17 @@ public class ResourceLoader
 
         while (!process.IsDone)
         {
+            // No request was started (the work above threw): stop waiting and report it as failed.
             if (process.WWWComponent == null)
             {
-                continue;
+                break;
             }
 
             yield return null;
         }
 
-        // A failed download still reaches NotifyCallers, so callbacks receive its error type.
+        // A failed or unstarted download still reaches NotifyCallers, so callbacks receive its
+        // error type (AccessFailed when no request was made).
         if (process.GetErrorType != WWWErrorType.None)
         {
             CommonFunction.DebugMsg(string.Format("下載失敗 : {0}  ,  略過處理 ", process.Info.FileName));

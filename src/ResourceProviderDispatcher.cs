@@ -45,6 +45,8 @@ internal class ResourceProviderDispatcher
             return;
         }
         _fileServerGroup = config;
+        // Chosen afresh from this config, so a default from an earlier call does not linger.
+        _defaultGameFile = null;
         List<FileHostInfo> infos = new List<FileHostInfo>();
         for (int i = 0; i < _fileServerGroup.ServerList.Count; i++)
         {
@@ -67,6 +69,11 @@ internal class ResourceProviderDispatcher
                     infos.Add(_fileServerGroup.ServerList[i]);
                 }
             }
+        }
+        if (infos.Count == 0)
+        {
+            CommonFunction.DebugMsg("ResourceProviderDispatcher config has no game file server");
+            return;
         }
         _defaultGameFile = infos[UnityEngine.Random.Range(0, infos.Count)];
         CommonFunction.DebugMsg("_defaultGameFile : "+_defaultGameFile.Name);

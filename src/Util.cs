@@ -96,7 +96,8 @@ public class Util
 						}
 						else
 						{
-							obj = Convert.ChangeType(obj2, elementType);
+							// convertObject also maps enum elements by name or number.
+							obj = convertObject(obj2, elementType);
 						}
 					}
 					finally

@@ -55,6 +55,34 @@ public class ComponentTests
         finally { EngineHost.SoundPlayed -= hear; }
     }
 
+    class Receiver : IResourceReceiver
+    {
+        public readonly List<object> Got = new List<object>();
+        public void ReceiverResource(string resourceName, int tag, object resource) { Got.Add(resource); }
+    }
+
+    [Fact]
+    public void AMeshAskedForBeforeTheResourceCenterStartsLoadsAsTheMeshAndIsCached()
+    {
+        string root = EngineHost.ResourcesRoot, dir = TestGame.NewDataDir();
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "Mesh"));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Mesh", "Box.prefab"), "Body: Collider2D\n"); // a model: a root object and its mesh
+        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Mesh", "Box.obj"), "");
+        try
+        {
+            EngineHost.Reset();
+            EngineHost.ResourcesRoot = dir;
+            Receiver r = new Receiver();
+            ResourceCenter.LoadMesh(r, "Box");
+            ResourceCenter.InitialInstance();
+            Frames(0.2f);
+            Assert.IsType<Mesh>(Assert.Single(r.Got));
+            ResourceCenter.LoadMesh(r, "Box");
+            Assert.Equal(2, r.Got.Count); // from the cache, at once
+        }
+        finally { EngineHost.ResourcesRoot = root; }
+    }
+
     // A scene of its own, as a scene file would hold these components.
     static void Scene(string view)
     {

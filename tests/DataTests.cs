@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Text;
+using TelnoVio.Cryptography;
 using Xunit;
 
 public class DataTests
@@ -9,7 +12,7 @@ public class DataTests
         Assert.NotNull(DataTableManager.GetItemData(3001));
 
         DataTableManager.Instance.LoadIntoTable(EnumDataTables.ItemData,
-            "[{\"ID\":7,\"Kind\":\"x\",\"Art\":\"doll\",\"UseByIllustration\":true,\"Weight\":3}]\0\0\0");
+            "[{\"ID\":7,\"Kind\":\"x\",\"Art\":\"doll\",\"UseByIllustration\":true,\"Weight\":3}]");
 
         ItemData d = DataTableManager.GetItemData(7);
         Assert.Equal(0, d.Kind);
@@ -17,5 +20,16 @@ public class DataTests
         Assert.Equal(3u, d.Weight);
         Assert.Null(DataTableManager.GetItemData(3001));
         Assert.Single(DataTableManager.GetIllasItem());
+    }
+
+    [Fact]
+    public void DecryptionGivesBackExactlyTheTableTextAndEnumListsConvert()
+    {
+        byte[] key = new byte[32], iv = new byte[16], plain = Encoding.UTF8.GetBytes("[{\"ID\":1}]");
+        AES.GenerateKey(key);
+        AES.GenerateIV(iv);
+        Assert.Equal(plain, AES.DecryptBytesToBytes(AES.EncryptBytesToBytes(plain, key, iv), key, iv));
+
+        Assert.Equal(new[] { Shops.Sify, Shops.Otter }, Util.convertObject(new List<object> { "sify", 0L }, typeof(Shops[])));
     }
 }

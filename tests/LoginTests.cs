@@ -44,6 +44,23 @@ public class LoginTests
     }
 
     [Fact]
+    public void ATableThatFailsToDownloadIsNeitherCachedNorRecordedAndTheBundledOneIsUsed()
+    {
+        string served = TestGame.NewDataDir();
+        foreach (string t in Tables) File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "json", t + ".bytes"), Path.Combine(served, t + ".bytes"));
+        File.WriteAllText(Path.Combine(served, "item.bytes"), "<html>503 Service Unavailable</html>");
+        using (TestGame.StartServer(out string url, data: served))
+        {
+            string dir = TestGame.NewDataDir();
+            Updated(new Player(url, dir));
+            Assert.False(File.Exists(Path.Combine(dir, "item.bytes")));
+            Assert.False(GameMain.Inst.FileDatas.ContainsKey("item"));
+            Assert.True(GameMain.Inst.FileDatas.ContainsKey("string"));
+            Assert.NotNull(DataTableManager.GetItemData(3001));
+        }
+    }
+
+    [Fact]
     public void OneOutdatedTableDownloadOutlastingTheIntroFadeInStillReachesCreateUser()
     {
         using (GameServer.Server server = TestGame.StartServer(out string url))

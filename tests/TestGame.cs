@@ -78,15 +78,15 @@ public static class TestGame
         ReadDialogue(p);
     }
 
-    /// <summary>The server stand-in on a free 127.0.0.1 port, serving the bundled tables; Url ends in "/".</summary>
-    public static GameServer.Server StartServer(out string url, int build = 0, string store = null)
+    /// <summary>The server stand-in on a free 127.0.0.1 port, serving the bundled tables (or those in data); Url ends in "/".</summary>
+    public static GameServer.Server StartServer(out string url, int build = 0, string store = null, string data = null)
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         url = "http://127.0.0.1:" + port + "/";
-        return GameServer.Server.Start(port, Path.Combine(AppContext.BaseDirectory, "Resources", "json"), build, store);
+        return GameServer.Server.Start(port, data ?? Path.Combine(AppContext.BaseDirectory, "Resources", "json"), build, store);
     }
 
     public static string Label(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }

@@ -43,11 +43,11 @@ namespace TelnoVio.Cryptography
             
             using (MemoryStream msEncrypt = new MemoryStream())
             {
-                Aes aesAlg = Aes.Create();
+                using Aes aesAlg = Aes.Create();
                 aesAlg.Key = iKey;
                 aesAlg.IV = iIV;
 
-                ICryptoTransform encryptor = aesAlg.CreateEncryptor();
+                using ICryptoTransform encryptor = aesAlg.CreateEncryptor();
 
                 using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write))
                 {
@@ -78,11 +78,11 @@ namespace TelnoVio.Cryptography
 
             using (MemoryStream msEncrypt = new MemoryStream())
             {
-                Aes aesAlg = Aes.Create();
+                using Aes aesAlg = Aes.Create();
                 aesAlg.Key = iKey;
                 aesAlg.IV = iIV;
 
-                ICryptoTransform encryptor = aesAlg.CreateEncryptor(aesAlg.Key, aesAlg.IV);
+                using ICryptoTransform encryptor = aesAlg.CreateEncryptor(aesAlg.Key, aesAlg.IV);
 
                 using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write))
                 {
@@ -116,18 +116,20 @@ namespace TelnoVio.Cryptography
 
             using (MemoryStream msDecrypt = new MemoryStream(iCipherText))
             {
-                Aes aesAlg = Aes.Create();
+                using Aes aesAlg = Aes.Create();
                 aesAlg.Key = iKey;
                 aesAlg.IV = iIV;
 
-                ICryptoTransform decryptor = aesAlg.CreateDecryptor();
+                using ICryptoTransform decryptor = aesAlg.CreateDecryptor();
                
                 buff = new byte[msDecrypt.Length];
+                int read = 0, n;
                 using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                 {
-                    int read = 0, n;
                     while (read < buff.Length && (n = csDecrypt.Read(buff, read, buff.Length - read)) > 0) read += n;
                 }
+                // The plaintext is shorter than the ciphertext by its padding: return only what was read.
+                System.Array.Resize(ref buff, read);
             }
 
             return buff;
@@ -152,11 +154,11 @@ namespace TelnoVio.Cryptography
 
             using (MemoryStream msDecrypt = new MemoryStream(iCipherText))
             {
-                Aes aesAlg = Aes.Create();
+                using Aes aesAlg = Aes.Create();
                 aesAlg.Key = iKey;
                 aesAlg.IV = iIV;
 
-                ICryptoTransform decryptor = aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV);
+                using ICryptoTransform decryptor = aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV);
 
                 using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                 {
