@@ -24,6 +24,9 @@ public class StagePanel_Items : MonoBehaviour
         base.gameObject.SetActive(true);
 		StageSave stageSave = GameMain.Inst.GetStageSaveData(StageLv);
 		_new.SetActive(!stageSave.IsGet && sData[0].ClearItem != 0 && stageSave.clearTimes > 0);
+        // An expired stage gets its new dolls before the new-doll badge reads them.
+        if (stageSave.CheckExpire())
+            stageSave.Init(StageLv);
 		List<ushort> appearIllas = stageSave.GetAppearDolls ();
 		bool newIllas = false;
 		for (int i = 0; i < appearIllas.Count; i++) {
@@ -33,8 +36,6 @@ public class StagePanel_Items : MonoBehaviour
 			}
 		}
 		_newText.SetActive ( GameMain.saveData.Lv < StageLv ? false : newIllas);
-        if (stageSave.CheckExpire())
-            stageSave.Init(StageLv);
         List<ushort> dolls = stageSave.GetAppearDolls();
         if (dolls.Count > 0)
         {

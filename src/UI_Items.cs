@@ -101,8 +101,8 @@ public class UI_Items : MonoBehaviour
 
         _Grid.Reposition();
 
-        _Panel.Find("NoItem").GetComponent<UILabel>().text = GameMain.Inst.ItemPack.Count <= 0 ? DataTableManager.GetTableString(2026) : string.Empty;
-        TransformUtil.SetNGUILabel(_Panel.Find("Compelete"), "Total:" + GameMain.Inst.ItemPack.Count + "");
+        _Panel.Find("NoItem").GetComponent<UILabel>().text = iSave.Count <= 0 ? DataTableManager.GetTableString(2026) : string.Empty;
+        TransformUtil.SetNGUILabel(_Panel.Find("Compelete"), "Total:" + iSave.Count + "");
     }
 
     //Disable所有slot

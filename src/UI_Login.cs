@@ -96,7 +96,7 @@ public class UI_Login : MonoBehaviour
         }
 
         if (input.value.Contains("'") || input.value.Contains(@"\") || input.value.Contains(";")
-            || input.value.Contains("*") || input.value.Contains(",") || input.value.Contains("\\n"))
+            || input.value.Contains("*") || input.value.Contains(",") || input.value.Contains("\n"))
         {
             UI_Common.Inst.ShowCommonHint(DataTableManager.GetTableString(2015), null);
             return;
@@ -282,9 +282,13 @@ public class UI_Login : MonoBehaviour
 
         print("Data Inherit");
 
+        // Read before the local save is erased: a reply that is no save keeps it.
+        PlayerSaveData psave = JsonUtility.FromJson<PlayerSaveData>(sata);
+        if (psave == null)
+            return;
+
         PlayerPrefs.DeleteAll();
 
-        PlayerSaveData psave = JsonUtility.FromJson<PlayerSaveData>(sata);
         SaveLoadData.SaveDataJ(psave);
 
         GameMain.saveData = psave;

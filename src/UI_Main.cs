@@ -143,6 +143,9 @@ public class UI_Main : MonoBehaviour
     public void MoveNext()
     {
         Transform curScene = GetCenterScene();
+        // Between scenes (none near the centre) there is nowhere to step from.
+        if (curScene == null)
+            return;
         if (FindLastScene().name == curScene.name)
         {
             print("後面沒有了");
@@ -163,6 +166,8 @@ public class UI_Main : MonoBehaviour
     public void MoveBack()
     {
         Transform curScene = GetCenterScene();
+        if (curScene == null)
+            return;
         if (curScene.name == "Scene0")
         {
             print("前面沒有了");

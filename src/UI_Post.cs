@@ -109,7 +109,7 @@ public class UI_Post : MonoBehaviour
             UI_Common.Inst.ShowCommonHint(DataTableManager.GetTableString(2095), null);
             return;
         }
-        if (_input.value.Contains("'") || _input.value.Contains("\\") || _input.value.Contains(";") || _input.value.Contains("*") || _input.value.Contains(",") || _input.value.Contains("\\n"))
+        if (_input.value.Contains("'") || _input.value.Contains("\\") || _input.value.Contains(";") || _input.value.Contains("*") || _input.value.Contains(",") || _input.value.Contains("\n"))
         {
             UI_Common.Inst.ShowCommonHint(DataTableManager.GetTableString(2096), null);
             return;

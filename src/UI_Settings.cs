@@ -67,7 +67,7 @@ public class UI_Settings : MonoBehaviour
     public void OnChangeName()
     {
         UIInput input = trans.Find("Panel/Name/Input").GetComponent<UIInput>();
-        if (input.value.Contains("'") || input.value.Contains("\\") || input.value.Contains(";") || input.value.Contains("*") || input.value.Contains(",") || input.value.Contains("\\n"))
+        if (input.value.Contains("'") || input.value.Contains("\\") || input.value.Contains(";") || input.value.Contains("*") || input.value.Contains(",") || input.value.Contains("\n"))
         {
             UI_Common.Inst.ShowCommonHint(DataTableManager.GetTableString(2015), null);
         }

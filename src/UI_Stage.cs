@@ -214,7 +214,7 @@ public class UI_Stage : MonoBehaviour
 			ADManager.Inst.ShowRewardAD (ConfirmRefreshStage);
 		} else {
 			string msg = DataTableManager.GetTableString (2010);
-			MachineMain.Inst.ReActive ();
+			UI_Common.Inst.ShowCommonHint (msg, MachineMain.Inst.ReActive);
 		}
 	}
 

@@ -62,6 +62,17 @@ public class AccountTests
     }
 
     [Fact]
+    public void AReplyThatIsNoSaveLeavesTheLocalSaveAlone()
+    {
+        TestGame.NewPlayer("Keeper");
+        string saved = PlayerPrefs.GetString("PlayerSaveJ");
+        UI_Login.Inst.OnInheritBack("");
+        Assert.ThrowsAny<System.Exception>(() => UI_Login.Inst.OnInheritBack("Internal error"));
+        Assert.Equal(saved, PlayerPrefs.GetString("PlayerSaveJ"));
+        Assert.Equal("Keeper", GameMain.saveData.PlayerName);
+    }
+
+    [Fact]
     public void TransferTriedWithNoServerTakesTheLoadingFlowerDown()
     {
         Player p = TestGame.Boot();

@@ -37,6 +37,16 @@ public class TownTests
         p.Do("release");
         Assert.Equal("Scene3", Center());
         Assert.False(TestGame.Active(G + "/Scene2"));
+
+        GameObject.Find(M + "/Scroll View").transform.localPosition += new Vector3(100, 0, 0); // halfway between scenes
+        Assert.Null(UI_Main.Inst.GetCenterScene());
+        var errors = new List<string>();
+        Action<string, string, LogType> onLog = (m, st, t) => { if (t == LogType.Exception) errors.Add(m); };
+        EngineHost.Logged += onLog;
+        p.Do("key RightArrow");
+        p.Do("key LeftArrow");
+        EngineHost.Logged -= onLog;
+        Assert.Empty(errors);
     }
 
     [Fact]
