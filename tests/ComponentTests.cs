@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -65,9 +66,9 @@ public class ComponentTests
     public void AMeshAskedForBeforeTheResourceCenterStartsLoadsAsTheMeshAndIsCached()
     {
         string root = EngineHost.ResourcesRoot, dir = TestGame.NewDataDir();
-        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "Mesh"));
-        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Mesh", "Box.prefab"), "Body: Collider2D\n"); // a model: a root object and its mesh
-        System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "Mesh", "Box.obj"), "");
+        Directory.CreateDirectory(Path.Combine(dir, "Mesh"));
+        File.WriteAllText(Path.Combine(dir, "Mesh", "Box.prefab"), "Body: Collider2D\n"); // a model: a root object and its mesh
+        File.WriteAllText(Path.Combine(dir, "Mesh", "Box.obj"), "");
         try
         {
             EngineHost.Reset();

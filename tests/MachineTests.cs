@@ -192,13 +192,9 @@ public class MachineTests
         Give(3002, 1); // a claw that holds two dolls
         GameMain.Inst.SetEquipID(0, GameMain.Inst.ItemPack.Values.First(i => i.Id == 3002).Uid);
         Enter(p);
-        Coin(p);
         DollInst[] dolls = Dolls().OrderBy(d => d.transform.position.x).ToArray();
         dolls[1].transform.position = dolls[0].transform.position;
-        Stick(p, (int)((dolls[0].transform.position.x + 1f) / 0.03f) + 1);
-        p.Do("click \"" + ST + "\" Catch \"" + ST + "/Status/Catch\"");
-        Thread.Sleep(600);
-        p.Step(2);
+        Grab(p);
         DollInst[] held = MachineMain.Inst._MainCrow.GetComponentsInChildren<DollInst>();
         Assert.Equal(2, held.Length);
         held[0].Weight = 0; // the first held doll never slips
