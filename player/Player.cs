@@ -1,6 +1,6 @@
 // The start: a console host for the game. It loads the boot scene (the part of the game that a Unity
 // scene held: GameMain, ParticleManager, UI Root/UI_Common, UI Root/UI_Login), runs frames and turns
-// each input line into what a person does (DESIGN §7).
+// each input line into what a person does (README, "Run").
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -113,7 +113,7 @@ namespace UnityEngine
             EngineHost.SyncTree(this);
         }
 
-        // Scene objects are searched (active ones first for a bare name) and made when missing (DESIGN §3).
+        // Scene objects are searched (active ones first for a bare name) and made when missing.
         public static GameObject Find(string name) { return World.FindObject(name); }
 
         public T AddComponent<T>() where T : Component { return (T)World.Add(this, typeof(T)); }

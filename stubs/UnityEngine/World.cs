@@ -1,4 +1,4 @@
-// Stand-in for Unity's scene internals: adding components, the blank world (DESIGN §3), serialized fields and Instantiate's deep copy.
+// Stand-in for Unity's scene internals: adding components, the blank world, serialized fields and Instantiate's deep copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
