@@ -58,7 +58,7 @@ public class GetCoinProcess : MonoBehaviour {
 		// The video button is shown only if the ad reports ready at the moment the panel opens.
 		TransformUtil.SetActive(transform.Find("Video"),ADManager.Inst.IsAdReady);
 		TransformUtil.SetNGUILabel(transform.Find("Upgrade/Lv"),"Lv."+hs.Home_Lv.ToString()+" / 150\n[FFFF00]"+DataTableManager.GetTableString(2181)+" "+GetHomeCost().ToString("N0")+" z[-]");
-		TransformUtil.SetNGUILabel(transform.Find("Upgrade/Text"),(ushort)2091);
+		TransformUtil.SetNGUILabel(transform.Find("Upgrade/Text"),2091);
 	}
 
 	public void ClickGet()
@@ -133,7 +133,7 @@ public class GetCoinProcess : MonoBehaviour {
 		if(CurHs.Home_Lv>=150)
 		{
 			//最高等级了
-			UI_Common.Inst.ShowCommonHint((ushort)2115,null);
+			UI_Common.Inst.ShowCommonHint(2115,null);
 		}
 		else
 		{
@@ -148,7 +148,7 @@ public class GetCoinProcess : MonoBehaviour {
 		// confirm time.
 		if(GameMain.saveData.Money<cost)
 		{
-			UI_Common.Inst.ShowCommonHint((ushort)2003,null);
+			UI_Common.Inst.ShowCommonHint(2003,null);
 		}
 		else
 		{
@@ -156,20 +156,20 @@ public class GetCoinProcess : MonoBehaviour {
 			UI_Main.Inst.UpdatePlayerInfo();
 			CurHs.Home_Lv++;
 			Show(CurHs);
-			UI_Common.Inst.ShowFloatHint((ushort)2051);
+			UI_Common.Inst.ShowFloatHint(2051);
 			// Levels 5 and 15 are where GetHouseLevel moves to stage 2 and 3, so the panel closes
 			// and the scene is rechecked with a particle effect.
 			if(CurHs.Home_Lv==5)
 			{
 				SetActive(false);
 				UI_Main.Inst.CheckScenes();
-				ParticleManager.Inst.LoadParticle((ushort)1001);
+				ParticleManager.Inst.LoadParticle(1001);
 			}
 			else if(CurHs.Home_Lv==15)
 			{
 				SetActive(false);
 				UI_Main.Inst.CheckScenes();
-				ParticleManager.Inst.LoadParticle((ushort)1001);
+				ParticleManager.Inst.LoadParticle(1001);
 			}
 			SoundManager.Inst.PlaySound("money2");
 			GameMain.Inst.Save();
