@@ -58,7 +58,7 @@ public class UI_Main : MonoBehaviour
 
         _EventMsg = transform.Find("Scroll View/Event");
 
-        _Felis.SetActive(GameMain.Inst.GetMissionSaveData(4).State == 1);
+        _Felis.SetActive(GameMain.Inst.GetMissionSaveData(4).State == (int)MissionSaveState.Accept);
 
         TransformUtil.SetNGUILabel(transform.Find("Status/Iap/Label"), 2182);
         TransformUtil.SetNGUILabel(transform.Find("Status/GetAll/Label"), 2180);
@@ -267,7 +267,7 @@ public class UI_Main : MonoBehaviour
         _GetAllBts.SetActive(CheckAllRent());
 
         
-        if (!HasNew && !DailyChecks && GameMain.Inst.GetMissionSaveData(5).State == 1)
+        if (!HasNew && !DailyChecks && GameMain.Inst.GetMissionSaveData(5).State == (int)MissionSaveState.Accept)
         {           
             UI_DayReward.LoginCheck();
         }
@@ -744,7 +744,7 @@ public class UI_Main : MonoBehaviour
             ParticleManager.Inst.LoadParticle(1001);
 
             if (msg_id != 0)
-                DialogueProcess.Inst.ShowDialogue((UInt16)msg_id, null);
+                DialogueProcess.Inst.ShowDialogue(msg_id, null);
         }
 
         CheckScenes();
@@ -788,7 +788,7 @@ public class UI_Main : MonoBehaviour
             ParticleManager.Inst.LoadParticle(1001);
 
             if (msg_id != 0)
-                DialogueProcess.Inst.ShowDialogue((UInt16)msg_id, null);
+                DialogueProcess.Inst.ShowDialogue(msg_id, null);
         }
 
         CheckScenes();
@@ -880,7 +880,7 @@ public class UI_Main : MonoBehaviour
             ParticleManager.Inst.LoadParticle(1001);
 
             if (msg_id != 0)
-                DialogueProcess.Inst.ShowDialogue((UInt16)msg_id, null);
+                DialogueProcess.Inst.ShowDialogue(msg_id, null);
         }
 
         CheckScenes();
