@@ -3,9 +3,7 @@
  * tween restarts from the shown number toward the next queued one. The completion event fires
  * after every finish. Init clears the queue and shows 0.
  */
-using System;
 using System.Collections.Generic;
-using System.Threading;
 using UnityEngine;
 
 [AddComponentMenu("NGUI/Tween/Tween Count")]
@@ -54,37 +52,7 @@ public class TweenCount : UITweener
         }
     }
 
-    private OnCompleteHandler dh;
-
-	/// <summary>
-	/// Add and remove retry a compare-exchange until no other thread has swapped the handler in
-	/// between.
-	/// </summary>
-	public event OnCompleteHandler OnCompleteEvent
-	{
-		add
-		{
-			OnCompleteHandler onCompleteHandler = dh;
-			OnCompleteHandler onCompleteHandler2;
-			do
-			{
-				onCompleteHandler2 = onCompleteHandler;
-				onCompleteHandler = Interlocked.CompareExchange(ref dh, (OnCompleteHandler)Delegate.Combine(onCompleteHandler2, value), onCompleteHandler);
-			}
-			while ((object)onCompleteHandler != onCompleteHandler2);
-		}
-		remove
-		{
-			OnCompleteHandler onCompleteHandler = dh;
-			OnCompleteHandler onCompleteHandler2;
-			do
-			{
-				onCompleteHandler2 = onCompleteHandler;
-				onCompleteHandler = Interlocked.CompareExchange(ref dh, (OnCompleteHandler)Delegate.Remove(onCompleteHandler2, value), onCompleteHandler);
-			}
-			while ((object)onCompleteHandler != onCompleteHandler2);
-		}
-	}
+	public event OnCompleteHandler OnCompleteEvent;
 
     public void Init()
     {
@@ -130,8 +98,8 @@ public class TweenCount : UITweener
         {
             isFinish = isFinished;
             Reset();
-            if (dh != null)
-                dh();
+            if (OnCompleteEvent != null)
+                OnCompleteEvent();
         }
     }
 
