@@ -30,9 +30,9 @@ public class XGUI : XGUIAbstract
 		// 0.00, is returned.
 		if (timePassed >= _interval)
 		{
-			float num = (float)(Time.frameCount - framesPassed) / timePassed;
+			float fps = (Time.frameCount - framesPassed) / timePassed;
 			framesPassed = Time.frameCount;
-			framesPerSecond = num;
+			framesPerSecond = fps;
 			timePassed = 0f;
 		}
 		return framesPerSecond.ToString("0.00");
