@@ -149,14 +149,14 @@ public class UI_Status : MonoBehaviour
 		int max = DataTableManager.GetIllasItem ().Count;
 		float value = 1.0f / max * GameMain.Inst.IllasRecord.Count;
 		TransformUtil.SetNGUILabel (gird.GetChild (0).Find ("Label"), 2138);
-		((UILabel)gird.GetChild (0).Find ("Percent").GetComponent<UILabel> ()).text = (value * 100).ToString ("0.00") + "%";
+		gird.GetChild (0).Find ("Percent").GetComponent<UILabel> ().text = (value * 100).ToString ("0.00") + "%";
 		gird.GetChild (0).Find ("Progress").GetComponent<UISprite> ().fillAmount = value;
 		#endregion
 		#region machine
 		int max_equip = DataTableManager.GetEquipsItem ().Count;
 		float value_equip = 1.0f / (max_equip) * GameMain.Inst.EquipsRecord.Count;
 		TransformUtil.SetNGUILabel (gird.GetChild (1).Find ("Label"), 2139);
-		((UILabel)gird.GetChild (1).Find ("Percent").GetComponent<UILabel> ()).text = (value_equip * 100).ToString ("0.00") + "%";
+		gird.GetChild (1).Find ("Percent").GetComponent<UILabel> ().text = (value_equip * 100).ToString ("0.00") + "%";
 		gird.GetChild (1).Find ("Progress").GetComponent<UISprite> ().fillAmount = value_equip;
 		#endregion
 		#region NPC
@@ -171,7 +171,7 @@ public class UI_Status : MonoBehaviour
 			}
 		}
 		TransformUtil.SetNGUILabel (gird.GetChild (2).Find ("Label"), 2140);
-		UILabel npcPercent = ((UILabel)gird.GetChild (2).Find ("Percent").GetComponent<UILabel> ());
+		UILabel npcPercent = gird.GetChild (2).Find ("Percent").GetComponent<UILabel> ();
 		float valueNpc = (1.0f / maxNpc * value_npc);
 		npcPercent.text = ((valueNpc) * 100).ToString ("0.00") + "%";
 		gird.GetChild (2).Find ("Progress").GetComponent<UISprite> ().fillAmount = valueNpc;
@@ -182,7 +182,7 @@ public class UI_Status : MonoBehaviour
 		float valuePLv = 1.0f / maxPlayerLv * GameMain.saveData.Lv;
 		valuePLv = Mathf.Min (valuePLv, 1.0f);
 		TransformUtil.SetNGUILabel (gird.GetChild (3).Find ("Label"), 2141);
-		UILabel plv = (UILabel)gird.GetChild (3).Find ("Percent").GetComponent<UILabel> ();
+		UILabel plv = gird.GetChild (3).Find ("Percent").GetComponent<UILabel> ();
 		plv.text = ((valuePLv) * 100).ToString ("0.00") + "%";
 		gird.GetChild (3).Find ("Progress").GetComponent<UISprite> ().fillAmount = valuePLv;
 		#endregion
@@ -190,7 +190,7 @@ public class UI_Status : MonoBehaviour
 		#region creare mode
 		float valueMode = 1.0f / DataTableManager.ParseStageDataGorup ().Count * GameMain.Inst.GetClearStage ();
 		TransformUtil.SetNGUILabel (gird.GetChild (4).Find ("Label"), 2142);
-		UILabel mode = (UILabel)gird.GetChild (4).Find ("Percent").GetComponent<UILabel> ();
+		UILabel mode = gird.GetChild (4).Find ("Percent").GetComponent<UILabel> ();
 		mode.text = ((valueMode) * 100).ToString ("0.00") + "%";
 		gird.GetChild (4).Find ("Progress").GetComponent<UISprite> ().fillAmount = valueMode;
 		#endregion
@@ -203,14 +203,14 @@ public class UI_Status : MonoBehaviour
 		}
 		float valueTag = 1.0f / ts.Count * t_value;
 		TransformUtil.SetNGUILabel (gird.GetChild (5).Find ("Label"), 2143);
-		UILabel tag = (UILabel)gird.GetChild (5).Find ("Percent").GetComponent<UILabel> ();
+		UILabel tag = gird.GetChild (5).Find ("Percent").GetComponent<UILabel> ();
 		tag.text = ((valueTag) * 100).ToString ("0.00") + "%";
 		gird.GetChild (5).Find ("Progress").GetComponent<UISprite> ().fillAmount = valueTag;
 		#endregion
 		#region N role
 		float valueNNpc = (0.11111111f * n_value);
 		TransformUtil.SetNGUILabel (gird.GetChild (6).Find ("Label"), 2168);
-		UILabel nrole = (UILabel)gird.GetChild (6).Find ("Percent").GetComponent<UILabel> ();
+		UILabel nrole = gird.GetChild (6).Find ("Percent").GetComponent<UILabel> ();
 		nrole.text = ((valueNNpc) * 100).ToString ("0.00") + "%";
 		gird.GetChild (6).Find ("Progress").GetComponent<UISprite> ().fillAmount = valueNNpc;
 		#endregion
