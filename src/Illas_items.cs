@@ -88,7 +88,7 @@ public class Illas_items : MonoBehaviour {//Item Prefab
 			return true;
 		}
 		else{
-			UI_Common.Inst.ShowCommonHint((ushort)2092,null);
+			UI_Common.Inst.ShowCommonHint(2092,null);
 			return false;
 		}
 	}

@@ -76,7 +76,7 @@ public class UI_TagManager : MonoBehaviour
 	public string GetCheckTagCondictionsStr (EffectData data)
 	{
 		if (data.ParmB == 6) {
-			return DataTableManager.GetTableString (data.Discript).Replace ("%v", GameMain.Inst.GetEvaRateStr ((float)data.ParmC) + "");
+			return DataTableManager.GetTableString (data.Discript).Replace ("%v", GameMain.Inst.GetEvaRateStr (data.ParmC) + "");
 		}
 		return DataTableManager.GetTableString (data.Discript).Replace ("%v", data.ParmC.ToString ("N0") + "");
 	}
