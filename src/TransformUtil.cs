@@ -47,27 +47,27 @@ public static class TransformUtil
 	public static void PlayerTweener(this Transform t)
 	{
 		// Only the first UITweener on the object restarts; PlayerAllTweener restarts every one.
-		UITweener component = t.GetComponent<UITweener>();
-		component.ResetToBeginning();
-		component.PlayForward();
+		UITweener tweener = t.GetComponent<UITweener>();
+		tweener.ResetToBeginning();
+		tweener.PlayForward();
 	}
 
 	public static void PlayerTweener(this Transform t, EventDelegate.Callback onfinish)
 	{
-        UITweener component = t.GetComponent<UITweener>();
+        UITweener tweener = t.GetComponent<UITweener>();
 		// The callback is one-shot, so repeated calls don't stack handlers on later finishes.
-		EventDelegate.Add(component.onFinished, onfinish, oneShot: true);
-		component.ResetToBeginning();
-		component.PlayForward();
+		EventDelegate.Add(tweener.onFinished, onfinish, oneShot: true);
+		tweener.ResetToBeginning();
+		tweener.PlayForward();
 	}
 
 	public static void PlayerAllTweener(this Transform t)
 	{
-		UITweener[] components = t.GetComponents<UITweener>();
-		for (int i = 0; i < components.Length; i++)
+		UITweener[] tweeners = t.GetComponents<UITweener>();
+		for (int i = 0; i < tweeners.Length; i++)
 		{
-			components[i].ResetToBeginning();
-			components[i].PlayForward();
+			tweeners[i].ResetToBeginning();
+			tweeners[i].PlayForward();
 		}
     }
 
