@@ -46,7 +46,7 @@ public class HoleTrigger : MonoBehaviour {
 				eData=DataTableManager.GetEffectGroup((byte)_item.Str);//here Str is EffectGroup
 				randIndex=CommonFunction.RandEffectIndex(eData);//Randge all kind of effects by eData
 				
-				iu=ItemManager.CreateItem((ushort)eData[randIndex].ParmB,(ushort)eData[randIndex].ParmC);//according to item(main item eg:601)'s effect to create one corresponding IlaEffect
+				iu=ItemManager.CreateItem(eData[randIndex].ParmB,(ushort)eData[randIndex].ParmC);//according to item(main item eg:601)'s effect to create one corresponding IlaEffect
 
 				ItemManager.AddItem(iu);
 				
@@ -96,7 +96,7 @@ public class HoleTrigger : MonoBehaviour {
 	{
 		if(IshasNewStage)
 		{
-			UI_Common.Inst.ShowFloatHint((ushort)2122);
+			UI_Common.Inst.ShowFloatHint(2122);
 			IshasNewStage=false;
 		}
 		MachineMain.Inst.SetActive(true);
