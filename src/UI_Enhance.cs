@@ -255,7 +255,7 @@ public class UI_Enhance : MonoBehaviour
         if (CurHs.Cur_Coin > 0)
         {
             GameMain.Inst.CheckRateStates();
-            GameMain.Inst.AddMoney((int)((float)CurHs.Cur_Coin * GameMain.Inst.MoneyRate), false);
+            GameMain.Inst.AddMoney((int)(CurHs.Cur_Coin * GameMain.Inst.MoneyRate), false);
             UI_Common.Inst.ShowFloatHint(DataTableManager.GetTableString(2019) + " " + (CurHs.Cur_Coin * GameMain.Inst.MoneyRate).ToString("N0"));
             CurHs.ResetTime();
             UpdateRentPanel();
