@@ -17,8 +17,7 @@ public class Util
 	/// </summary>
 	public static object convertObject(object value, Type t)
 	{
-		Type type = value.GetType();
-		if (t.Equals(type))
+		if (t.Equals(value.GetType()))
 		{
 			return value;
 		}
@@ -56,53 +55,52 @@ public class Util
 				Type elementType = t.GetElementType();
 				if (elementType.IsClass && !elementType.Equals(typeof(string)))
 				{
-					List<object> list2 = new List<object>();
+					List<object> convertedList = new List<object>();
 					foreach (object item in list)
 					{
 						if (item is Dictionary<string, object>)
 						{
-							list2.Add(toObject(Activator.CreateInstance(elementType), item as Dictionary<string, object>));
+							convertedList.Add(toObject(Activator.CreateInstance(elementType), item as Dictionary<string, object>));
 						}
 						else
 						{
-							list2.Add(item);
+							convertedList.Add(item);
 						}
 					}
-					list = list2;
+					list = convertedList;
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
-					object obj = null;
-					// The finally block stores obj even when continue or a failed conversion
+					object element = null;
+					// The finally block stores element even when continue or a failed conversion
 					// leaves the body. So a null in a string array becomes an empty string, and a
 					// conversion error stores null at that index before the exception propagates.
 					try
 					{
-						object obj2 = list[i];
-						if (obj2 == null)
+						object entry = list[i];
+						if (entry == null)
 						{
 							if (elementType == typeof(string))
 							{
-								obj = string.Empty;
+								element = string.Empty;
 								continue;
 							}
-							obj = null;
+							element = null;
 							continue;
 						}
-						Type type2 = obj2.GetType();
-						if (elementType.Equals(type2))
+						if (elementType.Equals(entry.GetType()))
 						{
-							obj = obj2;
+							element = entry;
 						}
 						else
 						{
 							// convertObject also maps enum elements by name or number.
-							obj = convertObject(obj2, elementType);
+							element = convertObject(entry, elementType);
 						}
 					}
 					finally
 					{
-						((Array)value).SetValue(obj, i);
+						((Array)value).SetValue(element, i);
 					}
 				}
 			}
@@ -127,8 +125,7 @@ public class Util
 		}
 		Type type = target.GetType();
 		PropertyInfo[] properties = type.GetProperties();
-		PropertyInfo[] array = properties;
-		foreach (PropertyInfo propertyInfo in array)
+		foreach (PropertyInfo propertyInfo in properties)
 		{
             string name = propertyInfo.Name;
             // Members without a matching key keep their current value.
@@ -146,8 +143,7 @@ public class Util
 			}
 		}
 		FieldInfo[] fields = type.GetFields();
-		FieldInfo[] array2 = fields;
-		foreach (FieldInfo fieldInfo in array2)
+		foreach (FieldInfo fieldInfo in fields)
 		{
             string name = fieldInfo.Name;
             if (dict.TryGetValue(name, out object value))
@@ -188,8 +184,7 @@ public class Util
 		}
 		Type type = target.GetType();
 		PropertyInfo[] properties = type.GetProperties();
-		PropertyInfo[] array = properties;
-		foreach (PropertyInfo propertyInfo in array)
+		foreach (PropertyInfo propertyInfo in properties)
 		{
             string name = propertyInfo.Name;
             if (dict.TryGetValue(name, out object value))
@@ -206,8 +201,7 @@ public class Util
 			}
 		}
 		FieldInfo[] fields = type.GetFields();
-		FieldInfo[] array2 = fields;
-		foreach (FieldInfo fieldInfo in array2)
+		foreach (FieldInfo fieldInfo in fields)
 		{
             string name = fieldInfo.Name;
             if (dict.TryGetValue(name, out object value))
