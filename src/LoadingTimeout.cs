@@ -21,7 +21,7 @@ public class LoadingTimeout : MonoBehaviour {
 			if(Timer > Timeout)
 			{
 				DisableTimer();
-				UI_Common.Inst.ShowCommonHint((ushort)2105, null);
+				UI_Common.Inst.ShowCommonHint(2105, null);
 				this.gameObject.SetActive(false);
 			}
 		}

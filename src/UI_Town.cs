@@ -26,9 +26,9 @@ public class UI_Town : MonoBehaviour {
 
     public void ShowRank(string data) {
         UI_Common.Inst.SetMenuActive(false);
-        TransformUtil.SetNGUILabel(transform.Find("Rank/Title/Label"), (ushort)2082);
+        TransformUtil.SetNGUILabel(transform.Find("Rank/Title/Label"), 2082);
         transform.Find("Rank/Scroll View").GetComponent<UIScrollView>().ResetPosition();
-        TransformUtil.SetNGUILabel(transform.Find("Rank/Text"), (ushort)2087);
+        TransformUtil.SetNGUILabel(transform.Find("Rank/Text"), 2087);
         int myNo = -1;
         if (data == "7") {
             TransformUtil.SetActive(transform.Find("Rank/Text"), true);
