@@ -95,7 +95,7 @@ public class ShopProcess : MonoBehaviour
 
             List<EffectData> effDatas =
                 DataTableManager.GetEffectGroup(54).
-                Where(i => (long)i.ParmF <= GameMain.saveData.Lv).
+                Where(i => i.ParmF <= GameMain.saveData.Lv).
                 ToList<EffectData>();
 
             int index = RandBellIndex(effDatas);
