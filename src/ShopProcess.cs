@@ -44,7 +44,7 @@ public class ShopProcess : MonoBehaviour
     void ShowOtterShop()
     {
         GameMain.Inst.ShowUISingle(UIMember.UI_Shops, false);
-        UI_Shops.Inst.Enter(0);
+        UI_Shops.Inst.Enter((int)Shops.Otter);
     }
 
 
@@ -62,7 +62,7 @@ public class ShopProcess : MonoBehaviour
 	void ShowSifyShop()
     {
         GameMain.Inst.ShowUISingle(UIMember.UI_Shops, false);
-        UI_Shops.Inst.Enter(1);
+        UI_Shops.Inst.Enter((int)Shops.Sify);
     }
 
     public void ClickHome()
