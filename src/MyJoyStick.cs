@@ -50,9 +50,9 @@ public class MyJoyStick : MonoBehaviour
 	{
 		if (Input.GetMouseButtonDown(0))
 		{
-			Vector3 uICamClickPos = GameMain.GetUICamClickPos();
+			Vector3 clickPos = GameMain.GetUICamClickPos();
 			// A press only counts when it lands within 0.2 world units of the base.
-			if ((uICamClickPos - _back.transform.position).magnitude < 0.2f)
+			if ((clickPos - _back.transform.position).magnitude < 0.2f)
 			{
 				OnPressed();
 			}
@@ -91,28 +91,27 @@ public class MyJoyStick : MonoBehaviour
 
 	/// <summary>
 	/// Dir points from the finger back to the base, and the knob sits opposite it, clamped to
-	/// MaxDistance. Example: base (0,0), finger (0.3,0) and MaxDistance 0.2 give Dir (-1,0), num
+	/// MaxDistance. Example: base (0,0), finger (0.3,0) and MaxDistance 0.2 give Dir (-1,0), distance
 	/// 0.2 and the knob at (0.2,0); DF_Move then tilts Crow by -20 degrees.
 	/// </summary>
 	private void DragWhheel(float x, float y)
 	{
-		Vector3 position = UICamera.currentCamera.ScreenToWorldPoint(new Vector3(x, y, 0f));
-		LastPos = position;
+		LastPos = UICamera.currentCamera.ScreenToWorldPoint(new Vector3(x, y, 0f));
 		LastPos.z = FirstPos.z;
 		FirstPos = _back.transform.position;
 		Dir = FirstPos - LastPos;
 		Dir.Normalize();
-		float num = Mathf.Min(Vector3.Distance(FirstPos, LastPos), MaxDistance);
+		float distance = Mathf.Min(Vector3.Distance(FirstPos, LastPos), MaxDistance);
 		if (Mathf.Abs(x - audioDis) > 100f)
 		{
 			audioDis = x;
 			SoundManager.Inst.PlaySound("joystick");
 		}
-		_button.transform.position = FirstPos + Dir * (0f - num);
+		_button.transform.position = FirstPos + Dir * (0f - distance);
 		// Offsets of 0.05 or less are a dead zone: the knob moves, but no movement is reported.
-		if (num > 0.05f)
+		if (distance > 0.05f)
 		{
-			onMovement(Dir.x, Dir.y, num);
+			onMovement(Dir.x, Dir.y, distance);
 		}
 	}
 
