@@ -154,7 +154,7 @@ public class UI_Items : MonoBehaviour
         if (iu.Str != 0)
             status += DataTableManager.GetTableString(2029) + " " + iu.Str + "\n";
         if (iu.Spd != 0)
-            status += DataTableManager.GetTableString(2054) + " " + ((float)iu.Spd / 100f).ToString("0.00") + "\n";
+            status += DataTableManager.GetTableString(2054) + " " + (iu.Spd / 100f).ToString("0.00") + "\n";
         if (iu.Luk != 0)
             status += DataTableManager.GetTableString(2094) + " " + iu.Luk + "\n";
         if (iu.Kind == 1)
