@@ -37,7 +37,7 @@ public class UI_Shops : MonoBehaviour
         //0->水獺 1->西服
         byte kid = 0;
         ushort npcKey = 0;
-        if (state == 0)
+        if (state == (int)Shops.Otter)
         {
             excuteUpgrade = new ExcuteUpgrade(OtterUpgrate);
             kid = 212;
