@@ -107,7 +107,7 @@ public class MyJoyStick : MonoBehaviour
 			audioDis = x;
 			SoundManager.Inst.PlaySound("joystick");
 		}
-		_button.transform.position = FirstPos + Dir * (0f - distance);
+		_button.transform.position = FirstPos + Dir * -distance;
 		// Offsets of 0.05 or less are a dead zone: the knob moves, but no movement is reported.
 		if (distance > 0.05f)
 		{
