@@ -206,11 +206,12 @@ public class MachineMain : MonoBehaviour {
         }
 
         checkRateTimer += dd;
-        for (int i = cacheDoll.Count - 1; i >= 0; i--)
+        if (checkRateTimer > 2f)
         {
-            var doll = cacheDoll[i];
-            if (checkRateTimer > 2f)
+            checkRateTimer = 0;
+            for (int i = cacheDoll.Count - 1; i >= 0; i--)
             {
+                var doll = cacheDoll[i];
                 if (CheckRate(doll.Weight))
                 {
                     if (!CheckLuk(Luk))
@@ -223,10 +224,7 @@ public class MachineMain : MonoBehaviour {
                     }
                 }
             }
-           
         }
-        if (checkRateTimer > 2f)
-            checkRateTimer = 0;
 
     }
 
@@ -240,11 +238,12 @@ public class MachineMain : MonoBehaviour {
             MoveCrow(-dd);
 
             checkRateTimer += dd;
-            for (int i = cacheDoll.Count - 1; i >= 0; i--)
+            if (checkRateTimer>1f)
             {
-                var doll = cacheDoll[i];
-                if (checkRateTimer>1f)
+                checkRateTimer = 0;
+                for (int i = cacheDoll.Count - 1; i >= 0; i--)
                 {
+                    var doll = cacheDoll[i];
                     if (CheckRate(doll.Weight))
                     {
                         if (!CheckLuk(Luk))
@@ -258,8 +257,6 @@ public class MachineMain : MonoBehaviour {
                     }
                 }
             }
-            if (checkRateTimer > 1f)
-                checkRateTimer = 0;
 
         }
         else
