@@ -88,15 +88,9 @@ public class Util
 							element = null;
 							continue;
 						}
-						if (elementType.Equals(entry.GetType()))
-						{
-							element = entry;
-						}
-						else
-						{
-							// convertObject also maps enum elements by name or number.
-							element = convertObject(entry, elementType);
-						}
+						// convertObject keeps an element of the right type and maps enum elements by
+						// name or number.
+						element = convertObject(entry, elementType);
 					}
 					finally
 					{
